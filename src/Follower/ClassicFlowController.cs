@@ -7,6 +7,7 @@ using UnityEngine.Events;
 using DG.Tweening;
 using Five;
 using MobileGame;
+using MobileGame.UI;
 using UnityEngine.SceneManagement;
 
 namespace Follower {

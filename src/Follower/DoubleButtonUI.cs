@@ -2,7 +2,6 @@ using System;
 using Five;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Follower
 {

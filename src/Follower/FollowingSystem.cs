@@ -1,5 +1,4 @@
 using Unity.Entities;
-using Unity.Transforms;
 using Unity.Mathematics;
 using Unity.Collections;
 using Unity.Jobs;

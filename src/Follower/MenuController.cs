@@ -240,7 +240,7 @@ namespace Follower
 
             // A promo needs the second session or later, at least 3 recorded wins, and more than
             // 180 seconds since the stored time of the last shown promo.
-            if (SecurePrefs.GetInt("session_id") >= 2 && SecurePrefs.GetInt("rate_total_win") >= 3 && Time.time - lastPromoShown > 180f)
+            if (SecurePrefs.GetInt("session_id") >= 2 && SecurePrefs.GetInt("user_total_win") >= 3 && Time.time - lastPromoShown > 180f)
             {
                 int x = 0;
                 // Entries whose condition fails are removed from the list itself. The index does

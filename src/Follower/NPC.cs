@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Rendering;
 
 using Five;
 

@@ -108,7 +108,7 @@ namespace Follower
             MobileController.Instance.DisableInput();
             FadeController.Show(() =>
             {
-                MainController.Instance.OriginalBackgroundMusic();
+                MainController.Instance.OriginalBackgroundMusic(false);
                 MobileController.Instance.EnableInput();
                 DestroyAllObject();
                 // The map scene's name comes from saved preferences because it varies by map,

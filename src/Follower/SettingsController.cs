@@ -1,6 +1,7 @@
 using DG.Tweening;
 using Five;
 using MobileGame;
+using MobileGame.UI;
 using System;
 using System.Collections;
 using TMPro;

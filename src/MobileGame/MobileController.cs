@@ -4,22 +4,15 @@ using UnityEngine;
 using System.IO;
 using System;
 using UnityEngine.Events;
-using Ionic.Zlib;
 using Five;
 using Five.Module;
 using UnityEngine.Analytics;
-using UnityEngine.Rendering;
 using UnityEngine.Purchasing;
 using MNPopup = MobileGame.UI.MNPopup;
 using MNRateUsPopup = MobileGame.UI.MNRateUsPopup;
-using MNInputFieldPopup = MobileGame.UI.MNInputFieldPopup;
 using MobileGame.UI;
 using System.Text;
 using Five.Module.Launcher;
-using Five.CMD;
-using SimpleJSON;
-using SkySoundManager;
-using UnityEngine.Purchasing.Extension;
 
 namespace MobileGame
 {
