@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Five.Module.Launcher
+{
+    /// <summary>
+    /// Starts the Facebook SDK. No Facebook server is reachable here: it reports launched at once.
+    /// </summary>
+    public class FacebookLauncher : ILauncher
+    {
+        private bool launched;
+
+        public void Launch()
+        {
+            if (launched) { return; }
+
+            launched = true;
+            Debug.Log("Facebook launched (no server here)");
+        }
+    }
+}

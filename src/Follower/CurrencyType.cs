@@ -1,0 +1,8 @@
+namespace Follower
+{
+    public enum CurrencyType
+    {
+        coin,
+        experience,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Follower
+{
+    public enum Difficulty
+    {
+        Easy,
+        Normal,
+        Hard,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Follower
+{
+    public class SkinsHead : SkinsItem
+    {
+        public string resourcesName;
+    }
+}

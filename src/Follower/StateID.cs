@@ -1,0 +1,10 @@
+namespace Follower
+{
+    public enum StateID
+    {
+        NullStateID,
+        Patrol,
+        Chase,
+        Runaway,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Follower
+{
+    public enum Transition
+    {
+        NullTransition,
+        SawFollowerEnemyWeak,
+        SawFollowerStandalone,
+        SawFollowerEnemyStrong,
+        LostFollower,
+    }
+}
