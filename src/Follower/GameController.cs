@@ -80,6 +80,9 @@ namespace Follower
 
         private IEnumerator Start()
         {
+            // Before the first frame's LateUpdate, which the flow runs from its first frame on.
+            flow.InitializeGame();
+
             // The map named in the prefs, else the default map's scene, which is then saved so the
             // result screens unload the right scene.
             string mapScene = SecurePrefs.GetString("user_map_scene_name");
@@ -94,8 +97,6 @@ namespace Follower
             {
                 yield return null;
             }
-
-            flow.InitializeGame();
 
             SpawnPlayers();
             SpawnFollowers();

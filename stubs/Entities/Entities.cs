@@ -229,14 +229,13 @@ namespace Unity.Entities
             }
         }
 
-        /// <summary>The active GameObjects that hold a component of every given type.</summary>
+        /// <summary>The active scene GameObjects (creation order) that hold a component of every given type.</summary>
         internal static List<GameObject> Matching(List<Type> types)
         {
             List<GameObject> matches = new List<GameObject>();
-            foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            foreach (GameObject gameObject in Engine.objects)
             {
-                GameObject gameObject = transform.gameObject;
-                if (!gameObject.activeInHierarchy)
+                if (!gameObject.IsLiveForQuery())
                 {
                     continue;
                 }

@@ -73,7 +73,7 @@ namespace UnityEngine
                 {
                     break;
                 }
-                if (InMask(collider, layerMask) && collider.Distance(position) <= radius)
+                if (InMask(collider, layerMask) && collider.WorldShape().Distance(position) <= radius)
                 {
                     results[count++] = collider;
                 }
@@ -89,7 +89,7 @@ namespace UnityEngine
             foreach (Collider collider in PhysicsWorld.Colliders())
             {
                 float distance;
-                if (InMask(collider, layerMask) && PhysicsWorld.Trace(collider, ray, best, out distance))
+                if (InMask(collider, layerMask) && PhysicsWorld.Trace(collider.WorldShape(), ray, best, out distance))
                 {
                     best = distance;
                     hitInfo.collider = collider;
@@ -117,15 +117,17 @@ namespace UnityEngine
         internal static void Initialize()
         {
             Engine.physicsStep = Step;
+            Engine.onReset += touching.Clear;
         }
 
-        /// <summary>Enabled colliders on active objects of the world (not prefab assets).</summary>
+        /// <summary>Enabled colliders on active objects of the world (not prefab assets), in creation order.</summary>
         internal static List<Collider> Colliders()
         {
+            Collider.all.RemoveAll(c => c.destroyed);
             List<Collider> live = new List<Collider>();
-            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            foreach (Collider collider in Collider.all)
             {
-                if (collider.enabled && collider.gameObject.activeInHierarchy)
+                if (collider.enabled && collider.gameObject.IsLiveForQuery())
                 {
                     live.Add(collider);
                 }
@@ -138,46 +140,49 @@ namespace UnityEngine
         private static void Step()
         {
             float deltaTime = Time.deltaTime;
-            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
+            Rigidbody.all.RemoveAll(b => b.destroyed);
+            foreach (Rigidbody body in Rigidbody.all.ToArray())
             {
-                if (!body.isKinematic && body.gameObject.activeInHierarchy)
+                if (!body.isKinematic && body.gameObject.IsLiveForQuery())
                 {
                     body.transform.position += body.velocity * deltaTime;
                 }
             }
 
             List<Collider> colliders = Colliders();
-            Rigidbody[] bodies = new Rigidbody[colliders.Count];
-            Vector3[] centers = new Vector3[colliders.Count];
-            float[] reach = new float[colliders.Count];
-            for (int i = 0; i < colliders.Count; i++)
+            int count = colliders.Count;
+            Rigidbody[] bodies = new Rigidbody[count];
+            bool[] triggers = new bool[count];
+            Shape[] shapes = new Shape[count];
+            for (int i = 0; i < count; i++)
             {
                 bodies[i] = colliders[i].attachedRigidbody;
-                centers[i] = colliders[i].WorldCenter;
-                reach[i] = colliders[i].BoundingRadius;
+                triggers[i] = colliders[i].isTrigger;
+                shapes[i] = colliders[i].WorldShape();
             }
 
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>(new PairComparer());
             List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < count; i++)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                Vector3 c = shapes[i].center;
+                for (int j = i + 1; j < count; j++)
                 {
+                    // Colliders of one body never trigger each other (this also skips two without a body).
+                    if ((!triggers[i] && !triggers[j]) || ReferenceEquals(bodies[i], bodies[j]))
+                    {
+                        continue;
+                    }
+                    float r = shapes[i].reach + shapes[j].reach;
+                    float dx = c.x - shapes[j].center.x;
+                    float dy = c.y - shapes[j].center.y;
+                    float dz = c.z - shapes[j].center.z;
+                    if (dx * dx + dy * dy + dz * dz > r * r || !Overlap(shapes[i], shapes[j]))
+                    {
+                        continue;
+                    }
                     Collider a = colliders[i];
                     Collider b = colliders[j];
-                    if (!a.isTrigger && !b.isTrigger)
-                    {
-                        continue;
-                    }
-                    if ((bodies[i] == null && bodies[j] == null) || ReferenceEquals(bodies[i], bodies[j]))
-                    {
-                        continue;
-                    }
-                    float r = reach[i] + reach[j];
-                    if ((centers[i] - centers[j]).sqrMagnitude > r * r || !Overlap(a, b))
-                    {
-                        continue;
-                    }
                     now.Add((a, b));
                     if (!touching.Contains((a, b)))
                     {
@@ -199,31 +204,31 @@ namespace UnityEngine
 
         /// <summary>Nearest points of the two cores by alternating projection (exact for convex cores once it
         /// settles), then compares their gap with the two radii.</summary>
-        internal static bool Overlap(Collider a, Collider b)
+        internal static bool Overlap(Shape a, Shape b)
         {
-            Vector3 pa = a.WorldCenter;
-            Vector3 pb = b.ClosestCorePoint(pa);
+            Vector3 pa = a.center;
+            Vector3 pb = b.Closest(pa);
             for (int k = 0; k < 32; k++)
             {
-                Vector3 next = a.ClosestCorePoint(pb);
+                Vector3 next = a.Closest(pb);
                 bool settled = (next - pa).sqrMagnitude < 1e-12f;
                 pa = next;
-                pb = b.ClosestCorePoint(pa);
+                pb = b.Closest(pa);
                 if (settled)
                 {
                     break;
                 }
             }
-            float r = a.WorldRadius + b.WorldRadius;
+            float r = a.radius + b.radius;
             return (pa - pb).sqrMagnitude <= r * r;
         }
 
         /// <summary>Sphere tracing: steps along the ray by the distance to the surface. The distance is convex
         /// along a line, so once it grows the ray has passed the shape.</summary>
-        internal static bool Trace(Collider collider, Ray ray, float maxDistance, out float distance)
+        internal static bool Trace(Shape shape, Ray ray, float maxDistance, out float distance)
         {
             distance = 0f;
-            float gap = collider.Distance(ray.origin);
+            float gap = shape.Distance(ray.origin);
             if (gap <= 0f)
             {
                 return false;
@@ -239,7 +244,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                float next = collider.Distance(ray.GetPoint(distance));
+                float next = shape.Distance(ray.GetPoint(distance));
                 if (next > gap)
                 {
                     return false;
