@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Follower
 {
     /// <summary>
-    /// Game scene: sits on the main Camera (tagged MainCamera) and follows the human from above. The
+    /// Game scene: sits on the gameplay Camera (the main one) and follows the human from above. The
     /// offset grows with the human's scale, so a bigger crowd stays in view.
     /// </summary>
     public class CameraController : SceneSingleton<CameraController>

@@ -63,20 +63,24 @@ namespace UnityEngine
         public const int AllLayers = ~0;
 
         /// <summary>Colliders overlapping the sphere, triggers included; fills at most results.Length slots
-        /// and leaves later slots as they were.</summary>
+        /// and leaves later slots as they were. With more hits than slots, which ones come back varies from
+        /// query to query, as with Unity's broadphase (a leader's own followers do not hide everyone else).</summary>
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers)
         {
-            int count = 0;
+            List<Collider> hits = new List<Collider>();
             foreach (Collider collider in PhysicsWorld.Colliders())
             {
-                if (count == results.Length)
-                {
-                    break;
-                }
                 if (InMask(collider, layerMask) && collider.WorldShape().Distance(position) <= radius)
                 {
-                    results[count++] = collider;
+                    hits.Add(collider);
                 }
+            }
+            int count = Mathf.Min(hits.Count, results.Length);
+            for (int i = 0; i < count; i++)
+            {
+                int pick = hits.Count > results.Length ? Random.Range(i, hits.Count) : i;
+                results[i] = hits[pick];
+                hits[pick] = hits[i];
             }
             return count;
         }

@@ -1,0 +1,217 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Five;
+using MobileGame;
+using MobileGame.UI;
+using Xunit;
+using Play;
+
+namespace Follower.Tests
+{
+    /// <summary>Boot, the menu, and the round with its result screens, driven as a player would.</summary>
+    public class RoundJobTests : TestWorld
+    {
+        /// <summary>Menu Play with a short remote round length, frames until the round has started.</summary>
+        private void StartRound(float seconds)
+        {
+            RemoteVars.Add("game_time_classic", "time", seconds);
+            Engine.frameStep = 1f / 15f;
+            Call<MenuController>("LoadGameScene");
+            RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted, 10f);
+        }
+
+        private static bool ReviveOffered()
+        {
+            ClassicFlowController flow = Live<ClassicFlowController>();
+            return flow != null && flow.panelRevive.localScale.x > 0.99f;
+        }
+
+        private static bool ResultShown()
+        {
+            return Shows("NEXT") || Live<ResultClassicController>() != null && UserData.Experience > 0;
+        }
+
+        [Fact]
+        public void BootShowsMenuSavesNameCountsSession()
+        {
+            Assert.True(IsLoaded("Menu"));
+            Assert.Contains("CLASSIC MODE - BEST : 0", Texts());
+            string name = SecurePrefs.GetString("player_name");
+            Assert.StartsWith("Player", name);
+            Assert.Equal(1, SecurePrefs.GetInt("session_id"));
+            Restart();
+            Assert.Equal(name, SecurePrefs.GetString("player_name"));
+            Assert.Equal(2, SecurePrefs.GetInt("session_id"));
+        }
+
+        [Fact]
+        public void PlayWithEmptyNameKeepsSavedNameAndTypedNameIsUsed()
+        {
+            string saved = SecurePrefs.GetString("player_name");
+            Live<MenuController>().userInterface.playerTag.tagValue.text = "";
+            StartRound(5f);
+            Assert.Equal(saved, SecurePrefs.GetString("player_name"));
+            Assert.Equal(saved, Live<GameController>().CurrentPlayer.textName.text);
+
+            Restart();
+            Live<MenuController>().userInterface.playerTag.tagValue.text = "Zed";
+            StartRound(5f);
+            Assert.Equal("Zed", SecurePrefs.GetString("player_name"));
+            Assert.Equal("Zed", Live<GameController>().CurrentPlayer.textName.text);
+            Assert.False(IsLoaded("Menu"));
+        }
+
+        [Fact]
+        public void ClassicRoundEndsWithRanksAndRewards()
+        {
+            StartRound(12f);
+            Assert.True(Shows("ELIMINATIONS : 0"));
+            Assert.Contains("#1", Texts());
+            Run(8f);
+            Assert.True(Live<GameController>().CurrentPlayer.FollowersCount > 0);
+            RunUntil(ReviveOffered, 20f);
+            Call<ClassicFlowController>("OnReviveNoThanksClicked");
+            RunUntil(() => UserData.Coins > 0, 15f);
+            Run(3f);
+            Assert.Equal(1, SecurePrefs.GetInt("classic_play"));
+            Assert.Equal(SecurePrefs.GetLong("tk_coin"), UserData.Coins);
+            Assert.True(UserData.Experience > 0);
+            Assert.True(SecurePrefs.GetLong("user_best_classic_score") > 0);
+            Assert.True(IsLoaded("ResultClassic"));
+            Assert.Contains("+" + UserData.Coins, Texts());
+        }
+
+        [Fact]
+        public void ReviveOfferNoCoinsThenCoins()
+        {
+            StartRound(6f);
+            RunUntil(ReviveOffered, 20f);
+            Call<ClassicFlowController>("OnReviveByCoinClicked");
+            Assert.Equal("Not enough coins!", MNPopup.Current.message);
+            Press("Ok");
+            Assert.True(ReviveOffered());
+            UserData.AddCoins(25);
+            Call<ClassicFlowController>("OnReviveByCoinClicked");
+            Run(1f);
+            Assert.Equal(5, UserData.Coins);
+            Assert.False(ReviveOffered());
+            Assert.True(Live<GameController>().CurrentPlayer.gameObject.activeSelf);
+            // Revived after the timer ran out, the round then ends without a second offer.
+            RunUntil(() => SecurePrefs.GetInt("classic_play") == 1, 10f);
+            Assert.False(ReviveOffered());
+        }
+
+        [Fact]
+        public void ChestBeforeResultOnThirdRound()
+        {
+            SecurePrefs.SetInt("classic_play", 2);
+            StartRound(5f);
+            RunUntil(ReviveOffered, 20f);
+            Call<ClassicFlowController>("OnReviveNoThanksClicked");
+            RunUntil(() => Live<ChestController>() != null, 10f);
+            Run(1f);
+            long before = UserData.Coins;
+            Call<ChestController>("OpenChest");
+            Assert.True(UserData.Coins > before);
+            Assert.Contains("+" + (UserData.Coins - before), Texts());
+            RunUntil(() => !IsLoaded("Chest"), 10f);
+            RunUntil(() => UserData.Experience > 0, 10f);
+        }
+
+        /// <summary>Plays a short round to its result screen, the tutorial switched off.</summary>
+        private void ToResult()
+        {
+            SecurePrefs.SetBool("user_first_gacha", false);
+            StartRound(5f);
+            RunUntil(ReviveOffered, 20f);
+            Call<ClassicFlowController>("OnReviveNoThanksClicked");
+            RunUntil(() => UserData.Coins > 0, 15f);
+            Run(3f);
+        }
+
+        [Fact]
+        public void ResultDoubleRewardPaysTwice()
+        {
+            ToResult();
+            long coins = UserData.Coins;
+            long xp = UserData.Experience;
+            Call<ResultClassicController>("DoubleReward");
+            Run(2f);
+            Assert.Equal(coins * 2, UserData.Coins);
+            Assert.Equal(xp * 2, UserData.Experience);
+        }
+
+        [Fact]
+        public void ResultFreeSpinOpensPrizeWheelInMenu()
+        {
+            ToResult();
+            Call<ResultClassicController>("FreeSpin");
+            RunUntil(() => IsLoaded("Gacha"), 10f);
+            Assert.True(IsLoaded("Menu"));
+            Assert.False(IsLoaded("Game"));
+            Assert.False(IsLoaded("ResultClassic"));
+        }
+
+        [Fact]
+        public void ResultContinueReturnsToMenuAndPlayAgainRestarts()
+        {
+            ToResult();
+            Call<ResultClassicController>("Continue");
+            RunUntil(() => Shows("CLASSIC MODE"), 10f);
+            Assert.False(IsLoaded("Game"));
+            Assert.True(Shows("CLASSIC MODE - BEST : " + SecurePrefs.GetLong("user_best_classic_score")), string.Join(" | ", Texts()));
+
+            ToResult();
+            Call<ResultClassicController>("PlayAgain");
+            RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted && !IsLoaded("Menu"), 15f);
+            Assert.True(IsLoaded("Game"));
+        }
+
+        [Fact]
+        public void PrizeWheelPaysItsSegment()
+        {
+            Scenes.Pause();
+            ResetStatics();
+            Scenes.Boot(saveFolder);
+            MenuController.loadGacha = true;
+            RunUntil(() => Live<GachaController>() != null, 10f);
+            int[] prizes = { 30, 5, 40, 20, 50, 5 };
+            for (int round = 0; round < 2; round++)
+            {
+                long before = UserData.Coins;
+                Run(0.2f);
+                float start = Live<GachaController>().wheel.eulerAngles.z;
+                Call<GachaController>("Spin");
+                RunUntil(() => Live<GachaController>().buttonSpinAgain.gameObject.activeSelf, 15f);
+                // The segment under the pointer: the angle turned from the wheel's start.
+                float turned = (360f - Live<GachaController>().wheel.eulerAngles.z + (360f - start)) % 360f;
+                int segment = 5 - Mathf.FloorToInt(turned / 60f);
+                Assert.Equal(prizes[segment], UserData.Coins - before);
+                if (round == 0)
+                {
+                    Call<GachaController>("SpinAgain");
+                    Run(0.5f);
+                }
+            }
+            RunUntil(() => Live<GachaController>().buttonSkip.gameObject.activeSelf, 5f);
+            Call<GachaController>("Skip");
+            Run(0.5f);
+            Assert.False(IsLoaded("Gacha"));
+        }
+
+        [Fact]
+        public void MapCornersUnlockSecondMap()
+        {
+            StartRound(60f);
+            Player player = Live<GameController>().CurrentPlayer;
+            foreach (MapCorner corner in Live<MapCornerManager>().mapCorners)
+            {
+                player.transform.position = corner.transform.position;
+                Run(0.2f);
+            }
+            Run(0.5f);
+            Assert.True(SecurePrefs.GetBool("user_map_map_2"));
+        }
+    }
+}
