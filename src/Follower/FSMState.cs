@@ -10,7 +10,7 @@ namespace Follower
     {
         protected Dictionary<Transition, StateID> map = new Dictionary<Transition, StateID>();
         protected StateID stateID;
-        // Set on entering, so Act can drop the path of the previous state once.
+        // Set on entering, so DropPathOnce drops the path of the previous state once.
         protected bool entered = true;
 
         public StateID ID => stateID;
@@ -36,6 +36,18 @@ namespace Follower
 
         public virtual void DoBeforeLeaving()
         {
+        }
+
+        /// <summary>
+        /// Drops the previous state's path the first time Act runs after entering.
+        /// </summary>
+        protected void DropPathOnce(NPC npc)
+        {
+            if (entered)
+            {
+                entered = false;
+                npc.EnablePathCalculation();
+            }
         }
 
         public abstract void Act(NPC npc);

@@ -13,11 +13,7 @@ namespace Follower
 
         public override void Act(NPC npc)
         {
-            if (entered)
-            {
-                entered = false;
-                npc.EnablePathCalculation();
-            }
+            DropPathOnce(npc);
 
             npc.GetPath();
             npc.GoTo(npc.PlayerInstance.CurrentRadius);

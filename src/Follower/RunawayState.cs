@@ -15,11 +15,7 @@ namespace Follower
 
         public override void Act(NPC npc)
         {
-            if (entered)
-            {
-                entered = false;
-                npc.EnablePathCalculation();
-            }
+            DropPathOnce(npc);
 
             FollowerComponent target = npc.NearbyMagnet;
             if (target == null || target.currentLeader == null)
