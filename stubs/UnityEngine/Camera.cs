@@ -71,7 +71,8 @@ namespace UnityEngine
             Camera camera = main;
             foreach (GameObject go in Engine.objects.ToArray())
             {
-                if (!WatchesVisibility(go) || !go.IsLive())
+                // An object is first rendered once its behaviours have started.
+                if (!WatchesVisibility(go) || !go.IsLive() || go.components.Exists(c => c.enabledState && !c.started))
                 {
                     continue;
                 }

@@ -68,7 +68,9 @@ namespace Follower.Tests
             StartRound(12f);
             Assert.True(Shows("ELIMINATIONS : 0"));
             Assert.Contains("#1", Texts());
+            Scenes.Touch(540f, 1400f);
             Run(8f);
+            Scenes.Release();
             Assert.True(Live<GameController>().CurrentPlayer.FollowersCount > 0);
             RunUntil(ReviveOffered, 20f);
             Call<ClassicFlowController>("OnReviveNoThanksClicked");
