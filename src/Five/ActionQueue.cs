@@ -35,7 +35,7 @@ namespace Five
                 return;
             }
 
-            if (head.completed == null || head.completed())
+            if (head.completed())
             {
                 queue.Dequeue();
                 if (queue.Count > 0)

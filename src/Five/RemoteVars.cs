@@ -1,13 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace Five
 {
     /// <summary>
-    /// Remote configuration by collection and key, with defaults registered through Add. No remote
-    /// config server is reachable here, so no value is ever fetched and the registered defaults
-    /// are what is served.
+    /// Remote configuration by collection and key, with defaults registered through Add. The
+    /// remote config SDK is not part of this build, so the registered defaults are what is served.
     /// </summary>
     public static class RemoteVars
     {
@@ -19,19 +16,12 @@ namespace Five
         }
 
         /// <summary>
-        /// The registered default (no fetched value can exist), else defaultValue. A number
-        /// registered as one type may be read as another.
+        /// The registered default, else defaultValue.
         /// </summary>
         public static T Get<T>(string collection, string key, T defaultValue = default(T))
         {
-            string id = collection + "/" + key;
             object value;
-            if (defaults.TryGetValue(id, out value))
-            {
-                if (value is T) { return (T)value; }
-                if (value != null) { return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture); }
-            }
-            return defaultValue;
+            return defaults.TryGetValue(collection + "/" + key, out value) ? (T)value : defaultValue;
         }
     }
 }

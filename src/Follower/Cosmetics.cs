@@ -129,7 +129,7 @@ namespace Follower
         public static CircleItems GetCircle(string id)
         {
             CircleItems circle = null;
-            if (id != null && circlesDict.TryGetValue(id, out circle)) return circle;
+            if (circlesDict.TryGetValue(id, out circle)) return circle;
             return allCircles[0];
         }
 
@@ -139,7 +139,7 @@ namespace Follower
         public static FaceItems GetFace(string id)
         {
             FaceItems face = null;
-            if (id != null && facesDict.TryGetValue(id, out face)) return face;
+            if (facesDict.TryGetValue(id, out face)) return face;
             return allFaces[0];
         }
 
@@ -149,7 +149,7 @@ namespace Follower
         public static CosmeticsItem GetCosmetic(string id)
         {
             CosmeticsItem cosmetic = null;
-            if (id != null && cosmeticsDict.TryGetValue(id, out cosmetic)) return cosmetic;
+            if (cosmeticsDict.TryGetValue(id, out cosmetic)) return cosmetic;
             return allCosmetics[0];
         }
     }

@@ -1,11 +1,3 @@
-// Game scene (host): GameController is created before any object that reads it in Awake, with `flow`
-// set to the scene's ClassicFlowController and the three prefabs set. The scene also holds NPCManager
-// (npcTargets with at least one index into the map's follower spawn areas), MissionManager, Spawner,
-// the main Camera with CameraController, and the round UI of ClassicFlowController.
-// playerPrefab / botPrefab: see Player.cs. followerPrefab: root on layer "Movable" holding
-// FollowerComponent (rb, col and heal set), a Rigidbody (isKinematic = true), a collider
-// (isTrigger = true) and FollowerIdleAnimationComponent; child 0 is the visual (FollowerController);
-// heal is a child marker shown while the follower is free. Every number has a default.
 using System.Collections;
 using System.Collections.Generic;
 using Five;
@@ -15,6 +7,12 @@ using UnityEngine.SceneManagement;
 
 namespace Follower
 {
+    /// <summary>
+    /// Game scene: runs the round; it wakes before the objects that read it in Awake. `flow` is the
+    /// scene's ClassicFlowController. The follower prefab's root (layer "Movable") holds
+    /// FollowerComponent, a kinematic Rigidbody, a trigger collider and the idle hop; child 0 is the
+    /// visual (FollowerController).
+    /// </summary>
     public class GameController : SceneSingleton<GameController>
     {
         public enum GameMode
@@ -83,15 +81,8 @@ namespace Follower
             // Before the first frame's LateUpdate, which the flow runs from its first frame on.
             flow.InitializeGame();
 
-            // The map named in the prefs, else the default map's scene, which is then saved so the
-            // result screens unload the right scene.
-            string mapScene = SecurePrefs.GetString("user_map_scene_name");
-            if (string.IsNullOrEmpty(mapScene))
-            {
-                mapScene = RemoteVars.Get<string>("map_1", "scene_name");
-                SecurePrefs.SetString("user_map_scene_name", mapScene);
-            }
-            SceneManager.LoadScene(mapScene, LoadSceneMode.Additive);
+            // The equipped map (the first launch equips the first one).
+            SceneManager.LoadScene(SecurePrefs.GetString("user_map_scene_name"), LoadSceneMode.Additive);
 
             while (LevelController.Instance == null)
             {

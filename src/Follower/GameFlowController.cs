@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Follower
 {
     /// <summary>
-    /// The rules of one game mode. GameController reads the flags, calls InitializeGame once the map
-    /// is loaded and InitializeAfterPlayerSpawned with the human first, and listens to the three
+    /// The rules of one game mode. GameController reads the flags, calls InitializeGame before it
+    /// loads the map and InitializeAfterPlayerSpawned with the human first, and listens to the three
     /// delegates, which the subclass invokes (so they are plain fields, not events).
     /// </summary>
     public abstract class GameFlowController : MonoBehaviour

@@ -5,7 +5,7 @@ namespace Follower
 {
     /// <summary>
     /// Boot scene (optional): the holiday event's missions, counted in SecurePrefs while the event
-    /// (EventController's eventId) is in progress. MissionStatus turns 1 once every one of them has
+    /// (this class's eventId) is in progress. MissionStatus turns 1 once every one of them has
     /// reached its target.
     /// </summary>
     public class HolidayEventController : Singleton<HolidayEventController>

@@ -1,7 +1,3 @@
-// Map scene (host): one GameObject holds LevelController, with playersSpawnerPosition filled (centre
-// and radius of each player spawn area) and followerSpawnpoints set to the map's FollowerSpawnpoint
-// objects (position = centre of the area, localScale x and z = its size). mapCenter / mapRadius
-// bound the points AvailablePath returns.
 using System.Collections.Generic;
 using System.Linq;
 using Five;
@@ -9,6 +5,10 @@ using UnityEngine;
 
 namespace Follower
 {
+    /// <summary>
+    /// Map scene: the players' spawn areas and the follower spawn points (position = centre,
+    /// localScale x and z = size). mapCenter / mapRadius bound the points AvailablePath returns.
+    /// </summary>
     public class LevelController : SceneSingleton<LevelController>
     {
         [System.Serializable]

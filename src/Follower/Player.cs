@@ -1,9 +1,3 @@
-// Prefab (player and bot): the root GameObject is on layer "Player" and holds Player, a SphereCollider
-// (isTrigger = true), a Rigidbody (isKinematic = true), a DetectionComponent and a
-// FollowingPlayerComponent. Player sets up the last two itself: currentLeader and player point at this
-// Player, and the detection radius follows CurrentRadius. A bot prefab also holds an NPC, added after
-// Player. Children: textName (a TextMeshProUGUI name label), backgroundName (the label's background)
-// and the trophy and skull markers (GameObjects, inactive). Every number has a default.
 using System.Collections.Generic;
 using Five;
 using TMPro;
@@ -12,6 +6,11 @@ using UnityEngine.Events;
 
 namespace Follower
 {
+    /// <summary>
+    /// A player or bot. The prefab's root (layer "Player") holds a trigger SphereCollider, a
+    /// kinematic Rigidbody, DetectionComponent, FollowingPlayerComponent (both pointed at this
+    /// Player here) and, for a bot, NPC.
+    /// </summary>
     public class Player : MonoBehaviour
     {
         [System.Serializable]

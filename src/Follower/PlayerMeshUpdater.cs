@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Follower
 {
     /// <summary>
-    /// Shows a skin on a preview player. The skin art is missing here, so the mesh is a
-    /// placeholder child object named after the skin, replaced when the skin changes.
+    /// Shows a skin on a preview player: the mesh is a placeholder child object named after the
+    /// skin, replaced when the skin changes.
     /// </summary>
     public class PlayerMeshUpdater : MonoBehaviour
     {

@@ -14,9 +14,6 @@ namespace Follower
 
         public RectTransform container;
 
-        // The list shows at most this many players.
-        public int maxRows = 8;
-
         private List<RankResultUI> rows = new List<RankResultUI>();
 
         public List<RankResultUI> RankResultUserInterfaces
@@ -36,8 +33,7 @@ namespace Follower
             }
             rows.Clear();
 
-            int count = Mathf.Min(players.Count, maxRows);
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < players.Count; i++)
             {
                 RankResultUI row = Instantiate(rowPrefab, container);
                 row.Set(i + 1, players[i]);

@@ -11,7 +11,7 @@ namespace MobileGame
     /// <summary>
     /// Analytics: events are logged as one console line each, with their payloads merged into one
     /// string-valued dictionary. Events logged before the tracker is ready wait in a queue until
-    /// FlushLogQueue. No analytics server is reachable here.
+    /// FlushLogQueue. The analytics SDK is not part of this build, so nothing is sent.
     /// </summary>
     public class Tracker : Singleton<Tracker>
     {

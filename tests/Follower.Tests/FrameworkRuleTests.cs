@@ -68,9 +68,6 @@ namespace Follower.Tests
             RemoteVars.Add("rules_test", "scene", "Level2");
             Assert.Equal(8, RemoteVars.Get("rules_test", "count", 3));
             Assert.Equal("Level2", RemoteVars.Get<string>("rules_test", "scene"));
-            // The game reads numbers under another type than they were registered with.
-            Assert.Equal(8L, RemoteVars.Get<long>("rules_test", "count"));
-            Assert.Equal(8f, RemoteVars.Get<float>("rules_test", "count"));
         }
 
         [Fact]
@@ -81,7 +78,7 @@ namespace Follower.Tests
             ActionQueue queue = new ActionQueue();
             queue.Enqueue(new ActionQueue.Action { start = () => log.Add("first"), completed = () => firstDone });
             queue.Enqueue(new ActionQueue.Action { start = () => log.Add("second"), completed = () => true });
-            queue.Enqueue(new ActionQueue.Action { start = () => log.Add("third") });
+            queue.Enqueue(new ActionQueue.Action { start = () => log.Add("third"), completed = () => false });
 
             queue.Update();
             queue.Update();

@@ -8,32 +8,27 @@ namespace MobileGame.UI
     public static class CrossPromo
     {
         /// <summary>
-        /// The cross-promotion thumbnail: one creative at a time, shown in a screen rect given as
-        /// fractions of the screen from the top-left corner. No ad server is reachable here, so
-        /// the creatives are only counted.
+        /// The cross-promotion thumbnail, shown in a screen rect given as fractions of the screen
+        /// from the top-left corner. The cross-promo SDK is not part of this build, so nothing is
+        /// drawn.
         /// </summary>
         public static class Thumbnail
         {
             public static bool IsLoaded { get; private set; }
             public static bool IsVisible { get; private set; }
-            public static int Creative { get; private set; }
-            public static Rect ScreenRect { get; private set; }
-            public static float Rotation { get; private set; }
 
             public static void Preload(bool force)
             {
                 if (IsLoaded && force == false) { return; }
 
                 IsLoaded = true;
-                Debug.Log("Cross promo thumbnail loaded, creative " + Creative);
+                Debug.Log("Cross promo thumbnail loaded");
             }
 
             public static void Show(float x, float y, float width, float height, float rotation)
             {
                 if (IsLoaded == false) { return; }
 
-                ScreenRect = new Rect(x, y, width, height);
-                Rotation = rotation;
                 IsVisible = true;
             }
 
@@ -47,9 +42,8 @@ namespace MobileGame.UI
             /// </summary>
             public static void Refresh()
             {
-                Creative++;
                 IsLoaded = true;
-                Debug.Log("Cross promo thumbnail refreshed, creative " + Creative);
+                Debug.Log("Cross promo thumbnail refreshed");
             }
         }
     }

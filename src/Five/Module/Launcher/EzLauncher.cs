@@ -16,8 +16,6 @@ namespace Five.Module.Launcher
                 launchers[i].Launch();
                 if (onProgress != null) { onProgress(i == launchers.Length - 1 ? 1f : (i + 1f) / launchers.Length); }
             }
-
-            if (launchers.Length == 0 && onProgress != null) { onProgress(1f); }
         }
     }
 }

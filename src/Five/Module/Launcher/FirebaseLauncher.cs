@@ -3,7 +3,8 @@ using UnityEngine;
 namespace Five.Module.Launcher
 {
     /// <summary>
-    /// Starts Firebase. No Firebase server is reachable here: it reports launched at once.
+    /// Starts Firebase. The SDK is not part of this build, so the launcher reports
+    /// launched at once.
     /// </summary>
     public class FirebaseLauncher : ILauncher
     {

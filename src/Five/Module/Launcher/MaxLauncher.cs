@@ -3,7 +3,8 @@ using UnityEngine;
 namespace Five.Module.Launcher
 {
     /// <summary>
-    /// Starts the AppLovin MAX ads SDK. No ad server is reachable here: it reports launched at once.
+    /// Starts the AppLovin MAX ads SDK. The SDK is not part of this build, so the launcher reports
+    /// launched at once.
     /// </summary>
     public class MaxLauncher : ILauncher
     {
