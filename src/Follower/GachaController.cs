@@ -85,7 +85,7 @@ public class GachaController : SceneSingleton<GachaController>
         float rotation = Random.Range(0, 360f);
         // Spins 8 or 9 full turns plus the random angle. The negative sign means the wheel turns
         // clockwise, matching the start angle.
-        float targetRotation = -((Random.Range(8, 10) * 360) + rotation);
+        float targetRotation = -((Random.Range(8, 10) * 360) + startRotation + rotation);
         wheel.DORotate(new Vector3(0, 0, targetRotation), Random.Range(5f, 7f), RotateMode.FastBeyond360)
         .SetEase(Ease.OutQuart)
         .OnUpdate(() =>

@@ -155,7 +155,13 @@ namespace Follower
 
             float speed = constantSpeed ? moveSpeed : moveSpeed / (1 + speedLossPerLevel * currentLevel);
             currentDirection = direction;
-            cachedTransform.position += direction * speed * Time.deltaTime;
+            // The map's walls (layer Border) stop the player as their colliders would.
+            Vector3 step = direction * speed * Time.deltaTime;
+            RaycastHit wall;
+            if (!Physics.Raycast(new Ray(cachedTransform.position, step), out wall, step.magnitude, LayerMask.GetMask("Border")))
+            {
+                cachedTransform.position += step;
+            }
         }
 
         /// <summary>

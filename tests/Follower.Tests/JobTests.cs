@@ -68,10 +68,12 @@ namespace Follower.Tests
             StartRound(12f);
             Assert.True(Shows("ELIMINATIONS : 0"));
             Assert.Contains("#1", Texts());
+            // Held towards the top wall for longer than the walk to it: the wall stops the human.
             Scenes.Touch(540f, 1400f);
             Run(8f);
             Scenes.Release();
             Assert.True(Live<GameController>().CurrentPlayer.FollowersCount > 0);
+            Assert.True(Live<GameController>().CurrentPlayer.transform.position.z < Live<LevelController>().mapRadius);
             RunUntil(ReviveOffered, 20f);
             Call<ClassicFlowController>("OnReviveNoThanksClicked");
             RunUntil(() => UserData.Coins > 0, 15f);
@@ -183,12 +185,11 @@ namespace Follower.Tests
             {
                 long before = UserData.Coins;
                 Run(0.2f);
-                float start = Live<GachaController>().wheel.eulerAngles.z;
                 Call<GachaController>("Spin");
                 RunUntil(() => Live<GachaController>().buttonSpinAgain.gameObject.activeSelf, 15f);
-                // The segment under the pointer: the angle turned from the wheel's start.
-                float turned = (360f - Live<GachaController>().wheel.eulerAngles.z + (360f - start)) % 360f;
-                int segment = 5 - Mathf.FloorToInt(turned / 60f);
+                // The segment under the pointer: the angle the wheel rests at (it turns clockwise).
+                float rest = (360f - Live<GachaController>().wheel.eulerAngles.z) % 360f;
+                int segment = 5 - Mathf.FloorToInt(rest / 60f);
                 Assert.Equal(prizes[segment], UserData.Coins - before);
                 if (round == 0)
                 {
