@@ -69,6 +69,12 @@ namespace Play
                 case "call":
                     Console.WriteLine("= " + Call(words[1], words.Skip(2).ToArray()));
                     break;
+                case "click":
+                    Console.WriteLine("= " + Scenes.Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1));
+                    break;
+                case "type":
+                    Console.WriteLine("= " + Scenes.TypeInto(words[1], string.Join(" ", words.Skip(2))));
+                    break;
                 case "popup":
                     Scenes.PressPopup(line.Substring(line.IndexOf(' ') + 1));
                     break;

@@ -26,12 +26,12 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in objects)
+            // The player quits: every object is destroyed and its behaviours get OnDisable and OnDestroy.
+            foreach (GameObject go in objects.ToArray())
             {
-                go.destroyed = true;
-                foreach (Component c in go.components)
+                if (!go.destroyed && (object)go.transform.parent == null)
                 {
-                    c.destroyed = true;
+                    DestroyTree(go);
                 }
             }
             objects.Clear();

@@ -49,13 +49,14 @@ namespace Follower.Tests
         public void PlayWithEmptyNameKeepsSavedNameAndTypedNameIsUsed()
         {
             string saved = SecurePrefs.GetString("player_name");
-            Live<MenuController>().userInterface.playerTag.tagValue.text = "";
+            Scenes.TypeInto("tagValue", "");
             StartRound(5f);
             Assert.Equal(saved, SecurePrefs.GetString("player_name"));
             Assert.Equal(saved, Live<GameController>().CurrentPlayer.textName.text);
 
             Restart();
-            Live<MenuController>().userInterface.playerTag.tagValue.text = "Zed";
+            Scenes.TypeInto("tagValue", "Zed");
+            Assert.Equal("Zed", SecurePrefs.GetString("player_name"));
             StartRound(5f);
             Assert.Equal("Zed", SecurePrefs.GetString("player_name"));
             Assert.Equal("Zed", Live<GameController>().CurrentPlayer.textName.text);

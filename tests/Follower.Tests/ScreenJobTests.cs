@@ -26,8 +26,16 @@ namespace Follower.Tests
             Assert.True(MobileController.Instance.IsSFXMuted);
             Assert.True(MobileController.Instance.IsMuted);
 
-            MobileController.Instance.PurchaseRemoveAds(result => { });
+            GameObject removeAds = Live<ButtonRemoveAds>().gameObject;
+            Assert.Equal("ok", Scenes.Click("ButtonRemoveAds"));
+            Assert.Equal("Purchase failed.", MNPopup.Current.message);
+            Press("OK");
             Assert.False(MobileController.Instance.HasRemoveAds);
+            TestStore.SetPaying(true);
+            Scenes.Click("ButtonRemoveAds");
+            Press("OK");
+            Assert.True(MobileController.Instance.HasRemoveAds);
+            Assert.False(removeAds.activeSelf);
 
             SecurePrefs.SetLong("user_coin", 77);
             Call<SettingsController>("SaveProgress");
@@ -65,9 +73,9 @@ namespace Follower.Tests
         {
             OpenShop();
             ShopCoinUI coin = Object.FindObjectsOfType<ShopCoinUI>().First(c => c.gameObject.activeInHierarchy);
+            Scenes.Click(coin.name);
             Live<ShopController>().userInterface.tabLayout.tab[0].button.onClick.Invoke();
             ShopBundleUI bundle = Object.FindObjectsOfType<ShopBundleUI>().First(c => c.transform.parent != null);
-            coin.GetComponent<Button>().onClick.Invoke();
             bundle.GetComponent<Button>().onClick.Invoke();
             Run(0.5f);
             Assert.Equal(0, UserData.Coins);
@@ -77,7 +85,8 @@ namespace Follower.Tests
             {
             }
             TestStore.SetPaying(true);
-            coin.GetComponent<Button>().onClick.Invoke();
+            Live<ShopController>().userInterface.tabLayout.tab[1].button.onClick.Invoke();
+            Scenes.Click(coin.name);
             Run(0.5f);
             Assert.Equal(coin.shopCoin.amount, UserData.Coins);
             bundle.GetComponent<Button>().onClick.Invoke();
@@ -204,10 +213,13 @@ namespace Follower.Tests
             MobileController mobile = MobileController.Instance;
             mobile.ToggleMuteMusic();
             mobile.ToggleVibration();
+            mobile.SetConsentEnabled(true, true);
             bool vibration = mobile.IsVibrationEnabled;
             mobile.SaveProgress();
             Assert.True(File.Exists(Path.Combine(saveFolder, "save.dat")));
+            // A launch after consent flushes the tracker's queue while the boot scene wakes.
             Restart();
+            Assert.Equal(0, Logged("Exception"));
             Assert.True(MobileController.Instance.IsMuted);
             Assert.Equal(vibration, MobileController.Instance.IsVibrationEnabled);
 

@@ -3,7 +3,8 @@ using UnityEngine;
 namespace MobileGame.UI
 {
     /// <summary>
-    /// A "remove ads" button: hidden once the player has removed ads.
+    /// A "remove ads" button: its tap buys ad removal, and it is hidden once the player has removed
+    /// ads.
     /// </summary>
     public class ButtonRemoveAds : MonoBehaviour
     {
@@ -16,6 +17,15 @@ namespace MobileGame.UI
             {
                 button.Refresh();
             }
+        }
+
+        /// <summary>
+        /// The button's onClick. A refused purchase leaves the button, and MobileController shows
+        /// its failure dialog.
+        /// </summary>
+        public void OnClick()
+        {
+            MobileController.Instance.PurchaseRemoveAds(result => UpdateUI());
         }
 
         private void OnEnable()
