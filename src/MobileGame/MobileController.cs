@@ -438,6 +438,10 @@ namespace MobileGame
             {
                 IsAllowedToPreloadAds = true;
             }
+            else
+            {
+                shouldCheckGDPR = true;
+            }
 
             isEzLauncherReady = true;
 

@@ -187,6 +187,7 @@ namespace Follower.Tests
             RunUntil(() => Live<GDPRController>() != null, 5f);
             Call<GDPRController>("Accept");
             Run(2f);
+            Assert.True(CrossPromo.Thumbnail.IsVisible);
             Restart();
             Run(2f);
             Assert.True(CrossPromo.Thumbnail.IsVisible);

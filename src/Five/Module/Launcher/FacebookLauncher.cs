@@ -15,7 +15,7 @@ namespace Five.Module.Launcher
             if (launched) { return; }
 
             launched = true;
-            Debug.Log("Facebook launched (no server here)");
+            Debug.Log("Facebook launched");
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Five.Module.Launcher
             if (IsInitialized) { return; }
 
             IsInitialized = true;
-            Debug.Log("Firebase launched (no server here)");
+            Debug.Log("Firebase launched");
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Five.Module.Launcher
             if (IsLaunched) { return; }
 
             IsLaunched = true;
-            Debug.Log("MAX launched (no server here)");
+            Debug.Log("MAX launched");
         }
     }
 }
