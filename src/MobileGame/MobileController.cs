@@ -434,13 +434,10 @@ namespace MobileGame
 
             SetConsentEnabled(AnalyticsConsent, AdsConsent);
 
+            shouldCheckGDPR = !IsGDPRConsentConfirmed;
             if (IsGDPRConsentConfirmed)
             {
                 IsAllowedToPreloadAds = true;
-            }
-            else
-            {
-                shouldCheckGDPR = true;
             }
 
             isEzLauncherReady = true;
