@@ -49,6 +49,7 @@ namespace Follower
         private List<FollowerComponent> followers;
         private DetectionComponent detection;
         private Transform cachedTransform;
+        private int maskBoundary;
         private string playerName = string.Empty;
         private bool isBot;
         private bool functional;
@@ -86,6 +87,7 @@ namespace Follower
             OnLevelDown = new UnityEvent();
             OnKilled = new PlayerEvent();
             cachedTransform = transform;
+            maskBoundary = LayerMask.GetMask("Border");
             isBot = GetComponent<NPC>() != null;
 
             detection = GetComponent<DetectionComponent>();
@@ -158,7 +160,7 @@ namespace Follower
             // The map's walls (layer Border) stop the player as their colliders would.
             Vector3 step = direction * speed * Time.deltaTime;
             RaycastHit wall;
-            if (!Physics.Raycast(new Ray(cachedTransform.position, step), out wall, step.magnitude, LayerMask.GetMask("Border")))
+            if (!Physics.Raycast(new Ray(cachedTransform.position, step), out wall, step.magnitude, maskBoundary))
             {
                 cachedTransform.position += step;
             }
