@@ -137,6 +137,11 @@ namespace Five
         /// </summary>
         public static bool IsDataRequired(string id)
         {
+            if(instance.languages.Length == 0)
+            {
+                return false;
+            }
+
             Dictionary<string, Item> dict = instance.languages[0].Dictionary;
             return dict.ContainsKey(id) && dataRegex.IsMatch(dict[id].text);
         }

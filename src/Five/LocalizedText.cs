@@ -122,6 +122,11 @@ namespace Five
                 }
 
                 text.text = newText;
+                // An item whose scale was left at its default of zero keeps the label's size.
+                if(scale == 0)
+                {
+                    scale = 1f;
+                }
                 // Divides out the previous scale, then multiplies by the new one, e.g. size 36 at
                 // scale 1.5 becomes 24 then 24×0.8=19. Rounding each step can drift sizes over
                 // repeated switches.

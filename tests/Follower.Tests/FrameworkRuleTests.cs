@@ -151,6 +151,7 @@ namespace Follower.Tests
                     {
                         new Localization.Item { id = "greet", text = "Halo {{name}}", scale = 0.8f },
                         new Localization.Item { id = "only_second", text = "Kedua", scale = 1f },
+                        new Localization.Item { id = "unscaled", text = "Tanpa skala" },
                     },
                 },
             }));
@@ -206,6 +207,11 @@ namespace Follower.Tests
             text.ID = "missing_id";
             text.Refresh();
             Assert.Equal("missing_id", label.text);
+            Assert.Equal(36f, label.fontSize);
+
+            // An item whose scale was left at zero keeps the size.
+            text.ID = "unscaled";
+            text.Refresh();
             Assert.Equal(36f, label.fontSize);
         }
     }
