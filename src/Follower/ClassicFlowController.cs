@@ -844,8 +844,7 @@ namespace Follower {
       
       isWindowReviveClicked = true;
       MobileController.Instance.DisableInput();
-      // Coins are spent before the popup closes, so they are gone even if Revive then finds no
-      // free spawner.
+      // Coins are spent before the popup closes.
       UserData.AddCoins(-reviveByCoinsAmount);
       CloseRevivePopup(() => {
         MobileController.Instance.EnableInput();
@@ -868,8 +867,8 @@ namespace Follower {
       var colliders = new Collider[totalPlayers];
       var mask = LayerMask.GetMask("Player");
 
-      // Revives the player at the first spawn area that has no Player-layer collider inside it. If
-      // every spawner is occupied, the player is not revived and gameStopped stays true.
+      // Revives the player at the first spawn area that has no Player-layer collider inside it, or
+      // at the first spawn area when every one is occupied.
       for (int i = 0; i < copyArray.Count; i++) {
         var spawner = copyArray[i];
         int collidersLength = Physics.OverlapSphereNonAlloc(spawner.center, spawner.radius, colliders, mask);
@@ -878,6 +877,10 @@ namespace Follower {
           gameStopped = false;
           break;
         }
+      }
+      if (gameStopped) {
+        player.Revive(copyArray[0].center);
+        gameStopped = false;
       }
 
       // On Player Revive, check if the game has ended

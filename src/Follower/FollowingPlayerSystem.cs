@@ -95,19 +95,19 @@ namespace Follower
                     // These are temp arrays sized per player and disposed at the end of this same
                     // iteration. The job is completed before disposal.
                     followersPosition = new NativeArray<float2>(totalFollowerWillSpawn,
-                        Allocator.Temp, NativeArrayOptions.UninitializedMemory);
+                        Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     followersVelocity = new NativeArray<float2>(totalFollowerWillSpawn,
-                        Allocator.Temp, NativeArrayOptions.UninitializedMemory);
+                        Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     targetsPosition = new NativeArray<float2>(totalFollowerWillSpawn,
-                        Allocator.Temp, NativeArrayOptions.UninitializedMemory);
+                        Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     followersSeed = new NativeArray<float>(totalFollowerWillSpawn,
-                        Allocator.Temp, NativeArrayOptions.UninitializedMemory);
+                        Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     isColliderEnabled = new NativeArray<int>(totalFollowerWillSpawn,
-                        Allocator.Temp, NativeArrayOptions.UninitializedMemory);
+                        Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     // Slots fill concentric rings: first 11 slots at radius 0.7, then 19 at 1.1,
                     // then 27 at 1.5. Each ring adds 8 slots and 0.4 of radius.

@@ -35,7 +35,7 @@ namespace Follower
 
         private List<PromoInfo> promoInfoList;
 
-        private float lastPromoShown = -10000f;
+        private long lastPromoShown;
 
         private ActionQueue actions;
 
@@ -236,11 +236,11 @@ namespace Follower
         {
             bool found = false;
 
-            lastPromoShown = SecurePrefs.GetFloat("LastPromoShown");
+            lastPromoShown = SecurePrefs.GetLong("LastPromoShown");
 
             // A promo needs the second session or later, at least 3 recorded wins, and more than
-            // 180 seconds since the stored time of the last shown promo.
-            if (SecurePrefs.GetInt("session_id") >= 2 && SecurePrefs.GetInt("user_total_win") >= 3 && Time.time - lastPromoShown > 180f)
+            // 180 seconds (1800000000 ticks) since the stored time of the last shown promo.
+            if (SecurePrefs.GetInt("session_id") >= 2 && SecurePrefs.GetInt("user_total_win") >= 3 && DateTime.UtcNow.Ticks - lastPromoShown > 1800000000L)
             {
                 int x = 0;
                 // Entries whose condition fails are removed from the list itself. The index does
@@ -277,8 +277,8 @@ namespace Follower
                 {
                     // The time is stored only when a promo was actually queued, so a pass that
                     // finds nothing does not restart the 180-second gap.
-                    lastPromoShown = Time.time;
-                    SecurePrefs.SetFloat("LastPromoShown", lastPromoShown);
+                    lastPromoShown = DateTime.UtcNow.Ticks;
+                    SecurePrefs.SetLong("LastPromoShown", lastPromoShown);
                 }
             }
         }

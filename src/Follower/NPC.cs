@@ -255,6 +255,7 @@ namespace Follower
 						}
 						else
 						{
+							destination = destinationPosition.Value;
 							Vector3 direction = destinationPosition.Value - transform.position;
 							Ray ray = new Ray(transform.position, direction);
 							RaycastHit hit;

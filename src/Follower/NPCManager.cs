@@ -50,7 +50,7 @@ namespace Follower
 
                 if (npc != null)
                 {
-                    if (npcTargets.Length < i)
+                    if (npcTargets.Length <= i)
                     {
                         var length = worldPosition.Count;
                         // Int Random.Range excludes its upper bound. Difficulties other than Easy
@@ -70,7 +70,7 @@ namespace Follower
                     }
                     else
                     {
-                        npc.TargetSpawnPosition = worldPosition[npcTargets[npcTargets.Length - 1]].center;
+                        npc.TargetSpawnPosition = worldPosition[npcTargets[i]].center;
                     }
                     // InitialStart runs only after TargetSpawnPosition has been set.
                     npc.InitialStart();

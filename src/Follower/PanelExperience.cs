@@ -68,20 +68,23 @@ namespace Follower
         public void Show(long experiencePlayer, int experienceGain)
         {
             // Old layout: a level every 200 XP, e.g. 390 XP plus 20 goes from level 1 to level 2.
-            int levelAfterGain =  (int)(experiencePlayer + experienceGain) / 200;
-            int currentLevel = (int)(experiencePlayer) / 200;
+            // The new one counts XP inside the stored level, which takes ExperienceRequired.
+            long required = UserData.ExperienceRequired;
+            int levelBase = UserData.usingNewLevelUpData ? UserData.Level : 0;
+            int levelAfterGain = levelBase + (int)((experiencePlayer + experienceGain) / required);
+            int currentLevel = levelBase + (int)(experiencePlayer / required);
 
-            long experienceProgress = experiencePlayer % 200; 
+            long experienceProgress = experiencePlayer % required; 
 
             int experienceAfterGain = (int)experienceProgress + experienceGain;
 
             UpdateUI(experiencePlayer);
 
-            sliderProgress.value = experienceProgress / 200f;
+            sliderProgress.value = experienceProgress / (float)required;
 
             if (currentLevel == levelAfterGain)
             {
-                sliderProgress.DOValue(experienceAfterGain / 200f, 1f);
+                sliderProgress.DOValue(experienceAfterGain / (float)required, 1f);
             }
             else
             {
@@ -93,7 +96,7 @@ namespace Follower
                      this.levelValue.text = (levelAfterGain + 1).Format();
                      sliderProgress.DOKill();
                      sliderProgress.value = 0;
-                     sliderProgress.DOValue((experienceAfterGain % 200) / 200f, .5f);
+                     sliderProgress.DOValue((experienceAfterGain % required) / (float)required, .5f);
                  });
 
             }

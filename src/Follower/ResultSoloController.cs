@@ -291,7 +291,7 @@ namespace Follower
             {
                 Initialize();
                 // Read before the rewards are added, since SpawnExperience runs later in the
-                // sequence; the level panel is then shown from the total minus the gain.
+                // sequence; the level panel is then shown from this total.
                 var experienceCurrent = UserData.Experience;
                 var coinCurrent = UserData.Coins;
                 rewardCoins.Initialize(coinGain);
@@ -334,7 +334,7 @@ namespace Follower
                     });
 
                     this.progress.bar.slider.DOValue(progressValue, animationDuration * 4);
-                    this.playerLevel.Show(experienceCurrent - experienceGain, experienceGain);
+                    this.playerLevel.Show(experienceCurrent, experienceGain);
                 })));
 
                 // The spin or double button is shown only when a rewarded ad is ready; the remote

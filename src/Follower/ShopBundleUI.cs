@@ -91,14 +91,15 @@ namespace Follower
                 long durationMinutes = (giveDurationTime % 3600) / 60;
                 long durationSeconds = giveDurationTime % 60;
 
-                // With one day or more left, the display shows days, hours and seconds, and leaves
-                // out minutes.
+                // With one day or more left, the display shows days too.
                 if (durationDays > 0)
                 {
                     getTimeString.Append(durationDays);
                     getTimeString.Append("D ");
                     getTimeString.Append(durationHours);
                     getTimeString.Append("H ");
+                    getTimeString.Append(durationMinutes);
+                    getTimeString.Append("M ");
                     getTimeString.Append(durationSeconds);
                     getTimeString.Append("S");
                 }

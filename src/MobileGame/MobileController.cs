@@ -302,9 +302,9 @@ namespace MobileGame
             Application.targetFrameRate = 60;
 
 
-            Advertisements.Instance.SetUserConsent(true);
+            // No consent until the saved answer is applied (UpdateSDKConsentSettings).
+            Advertisements.Instance.SetUserConsent(false);
             Advertisements.Instance.Initialize();
-            Advertisements.Instance.ShowBanner(BannerPosition.BOTTOM, BannerType.SmartBanner);
             IAPRemoveAds = Application.identifier + ".ads.remove";
 
             SecurePrefs.Init(securePrefsKey, securePrefsSerializeKey);
@@ -322,6 +322,7 @@ namespace MobileGame
                 }
             }
             isSecurePrefsLoaded = true;
+            if (HasRemoveAds == false) { Advertisements.Instance.ShowBanner(BannerPosition.BOTTOM, BannerType.SmartBanner); }
 
             if (!SecurePrefs.HasKey(PrefsUserSegmentClass))
             {
@@ -492,28 +493,29 @@ namespace MobileGame
 
             try
             {
-                Analytics.enabled = Analytics.enabled && analytics;
+                Analytics.enabled = analytics;
             }
             catch (Exception e) { Debug.LogError(e); }
             try
             {
-                Analytics.deviceStatsEnabled = Analytics.deviceStatsEnabled && analytics;
+                Analytics.deviceStatsEnabled = analytics;
             }
             catch (Exception e) { Debug.LogError(e); }
             try
             {
-                Analytics.limitUserTracking = Analytics.limitUserTracking || analytics == false;
+                Analytics.limitUserTracking = analytics == false;
             }
             catch (Exception e) { Debug.LogError(e); }
             try
             {
-                PerformanceReporting.enabled = PerformanceReporting.enabled && analytics;
+                PerformanceReporting.enabled = analytics;
             }
             catch (MissingMethodException) { }
             catch (Exception e) { Debug.LogError(e); }
 
             if (IsGDPRConsentConfirmed)
             {
+                Advertisements.Instance.SetUserConsent(ads);
                 if (ads)
                 {
                     try
@@ -983,6 +985,7 @@ namespace MobileGame
                         Debug.Log("ShowInterstitialAd complete");
                         callback(true);
                     });
+                    return;
                 }
             }
 
@@ -1176,6 +1179,11 @@ namespace MobileGame
                             rewardedAdSource = advertiser;
                             rewardedAdSource = null;
                         }
+                    }
+                    else if (rewardedAdCallback != null)
+                    {
+                        rewardedAdCallback(false);
+                        rewardedAdCallback = null;
                     }
 
                     isWatchingAd = false;

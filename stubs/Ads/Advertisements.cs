@@ -1,4 +1,4 @@
-// Stand-in for the ads mediation plugin (Advertisements, BannerPosition, BannerType): ads that play to their end at once.
+// Stand-in for the ads mediation plugin (Advertisements, BannerPosition, BannerType): ads that play to their end at once unless a test closes them early.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -16,7 +16,8 @@ public enum BannerType
 
 /// <summary>
 /// Once initialized, rewarded and interstitial ads are available and a shown ad plays to its end
-/// at once (a rewarded one completes). Setting adsAvailable to false makes every ad unavailable.
+/// at once (a rewarded one completes unless playToEnd is off). Setting adsAvailable to false makes
+/// every ad unavailable.
 /// </summary>
 public class Advertisements
 {
@@ -26,6 +27,11 @@ public class Advertisements
     /// For tests and the host: false makes every ad unavailable, so the "no ad" paths run.
     /// </summary>
     public static bool adsAvailable = true;
+
+    /// <summary>
+    /// For tests: false makes the viewer close a rewarded video before its end (not completed).
+    /// </summary>
+    public static bool playToEnd = true;
 
     private static Advertisements instance;
 
@@ -89,7 +95,7 @@ public class Advertisements
     public void ShowRewardedVideo(System.Action<bool, string> onComplete)
     {
         bool available = IsRewardVideoAvailable();
-        Debug.Log(available ? "Ads: rewarded video played to the end" : "Ads: no rewarded video");
-        if (onComplete != null) { onComplete(available, available ? Advertiser : string.Empty); }
+        Debug.Log(available ? (playToEnd ? "Ads: rewarded video played to the end" : "Ads: rewarded video closed early") : "Ads: no rewarded video");
+        if (onComplete != null) { onComplete(available && playToEnd, available ? Advertiser : string.Empty); }
     }
 }

@@ -43,6 +43,18 @@ namespace Follower.Tests
             Restart();
             Assert.Equal(name, SecurePrefs.GetString("player_name"));
             Assert.Equal(2, SecurePrefs.GetInt("session_id"));
+
+            // A second session with 3 wins and the winter bundle on sale: its promo opens (a scene
+            // not in this build), and not again within 180 s.
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            RemoteVars.Add("winter2018", "start", now - 60);
+            RemoteVars.Add("winter2018", "finish", now + 60);
+            SecurePrefs.SetInt("user_total_win", 3);
+            Call<MenuController>("ShowPromoPopupIfAvailable");
+            Run(0.5f);
+            Call<MenuController>("ShowPromoPopupIfAvailable");
+            Run(0.5f);
+            Assert.Equal(1, Logged("Scene 'BundlePromoWinter2018'"));
         }
 
         [Fact]
@@ -97,6 +109,14 @@ namespace Follower.Tests
             Press("Ok");
             Assert.True(ReviveOffered());
             UserData.AddCoins(25);
+            // Every spawn area occupied: the revive still happens, at the first one.
+            foreach (LevelController.PlayerSpawnerPosition spawner in LevelController.Instance.playersSpawnerPosition)
+            {
+                GameObject blocker = new GameObject("Blocker");
+                blocker.layer = LayerMask.NameToLayer("Player");
+                blocker.AddComponent<SphereCollider>();
+                blocker.transform.position = spawner.center;
+            }
             Call<ClassicFlowController>("OnReviveByCoinClicked");
             Run(1f);
             Assert.Equal(5, UserData.Coins);

@@ -21,15 +21,24 @@ namespace Follower.Tests
             RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted, 10f);
         }
 
+        /// <summary>The lowest the level bar went after the screen's first frame, in the last ShowSolo.</summary>
+        private float lowestLevelBar;
+
         /// <summary>No code path of the game loads ResultSolo: it is loaded over the round as the result screens are.</summary>
-        private static ResultSoloController ShowSolo(GameObject leftover)
+        private ResultSoloController ShowSolo(GameObject leftover)
         {
             SceneManager.LoadScene("ResultSolo", LoadSceneMode.Additive);
             RunUntil(() => Live<ResultSoloController>() != null, 5f);
             ResultSoloController solo = Live<ResultSoloController>();
             solo.InitializeUserInterface(42, 0.5f, 7, 9, new[] { 10, 20, 40 });
             solo.ShowUserInterface(new List<GameObject> { leftover });
-            Run(6f);
+            Engine.Step();
+            lowestLevelBar = 1f;
+            for (int frame = 0; frame < 6f / Engine.frameStep; frame++)
+            {
+                Engine.Step();
+                lowestLevelBar = Mathf.Min(lowestLevelBar, solo.userInterface.playerLevel.sliderProgress.value);
+            }
             return solo;
         }
 
@@ -37,6 +46,7 @@ namespace Follower.Tests
         public void SoloResultCreditsRewardsAndLeaves()
         {
             StartRound(60f);
+            SecurePrefs.SetLong("user_exp", 100);
             long coins = UserData.Coins;
             long xp = UserData.Experience;
             RemoteVars.Add("result_reward_type", "reward_type", 1);
@@ -48,6 +58,8 @@ namespace Follower.Tests
             Assert.Equal("+7", ui.rewardExperience.textAmount.text);
             Assert.Equal(coins + 9, UserData.Coins);
             Assert.Equal(xp + 7, UserData.Experience);
+            // The level bar starts from the XP before the round's gain (100 of 200) and only grows.
+            Assert.Equal(0.5f, lowestLevelBar);
             // Remote 1 and 1: double reward and play again, not free spin and continue.
             Assert.Equal(new[] { 1f, 0f, 1f, 0f }, new[] { ui.buttonDoubleReward, ui.buttonFreeSpin, ui.buttonPlayAgain, ui.buttonContinue }.Select(b => b.localScale.x));
             Call<ResultSoloController>("DoubleReward");
@@ -60,7 +72,12 @@ namespace Follower.Tests
 
             RemoteVars.Add("result_reward_type", "reward_type", 0);
             RemoteVars.Add("result_change_scene_type", "scene_type", 0);
+            // The new level structure: level 1 needs 300, and the bar starts from 250 of them.
+            UserData.usingNewLevelUpData = true;
+            SecurePrefs.SetInt("user_level", 1);
+            SecurePrefs.SetLong("user_exp", 250);
             ui = ShowSolo(new GameObject("Leftover")).userInterface;
+            Assert.Equal(250f / 300f, lowestLevelBar, 3);
             Assert.Equal(new[] { 0f, 1f, 0f, 1f }, new[] { ui.buttonDoubleReward, ui.buttonFreeSpin, ui.buttonPlayAgain, ui.buttonContinue }.Select(b => b.localScale.x));
             Call<ResultSoloController>("FreeSpin");
             RunUntil(() => IsLoaded("Gacha"), 10f);

@@ -98,8 +98,9 @@ namespace Follower.Tests
         private List<Player> bots;
 
         /// <summary>
-        /// Boots, presses Play, sets the round's follower count (scene data) before the map spawns
-        /// them, runs the warm-up, then freezes every player and parks the free followers far away.
+        /// Boots, presses Play, sets the round's follower count (and the bots' target list when
+        /// given; scene data) before the map spawns them, runs the warm-up, then freezes every
+        /// player and parks the free followers far away.
         /// </summary>
         private void StartFrozenRound(int followers, Action<GameController> onInitialized = null)
         {
@@ -107,13 +108,17 @@ namespace Follower.Tests
             StartFrozenRoundAfterBoot(followers, onInitialized);
         }
 
-        private void StartFrozenRoundAfterBoot(int followers, Action<GameController> onInitialized)
+        private void StartFrozenRoundAfterBoot(int followers, Action<GameController> onInitialized, int[] npcTargets = null)
         {
             Call<MenuController>("LoadGameScene");
             RunUntil(() => GameController.Instance != null, 5f);
             game = GameController.Instance;
             flow = (ClassicFlowController)game.flow;
             flow.totalFollowersCount = followers;
+            if (npcTargets != null)
+            {
+                NPCManager.Instance.npcTargets = npcTargets;
+            }
             if (onInitialized != null)
             {
                 game.OnInitialized.AddListener(() => onInitialized(game));
@@ -274,6 +279,14 @@ namespace Follower.Tests
             target.currentLeader = bot;
             Assert.Equal(Condition.NoTarget, npc.GetCondition());
             Assert.Null(npc.NearbyMagnet);
+
+            // Fleeing with the rival, not a wall, first in the way: the path ends at the flee point.
+            rival.transform.position = bot.transform.position + Vector3.right * 5f;
+            Vector3 flee = bot.transform.position + Vector3.right * 10f;
+            npc.state = StateID.Runaway;
+            npc.EnablePathCalculation();
+            npc.GetPath(flee);
+            Assert.Equal(flee, npc.Path.corners.Last());
         }
 
         [Fact]
@@ -295,10 +308,12 @@ namespace Follower.Tests
                 spawned[0].GetComponent<NPC>().Difficulty = Difficulty.Easy;
                 spawned[1].GetComponent<NPC>().Difficulty = Difficulty.Normal;
                 spawned[2].GetComponent<NPC>().Difficulty = Difficulty.Hard;
-            });
+            }, new[] { 0, 1 });
 
-            // Bots past the NPCManager's target list pick a follower area by difficulty: Hard the
-            // richest one, Easy never it.
+            // Bot i goes to the follower area that entry i of the NPCManager's target list names;
+            // the bots past the list pick one by difficulty: Hard the richest one, Easy never it.
+            Assert.Equal(LevelController.Instance.followersSpawnerPosition[0].center, firstTargets[0].Item2);
+            Assert.Equal(LevelController.Instance.followersSpawnerPosition[1].center, firstTargets[1].Item2);
             Vector3 richest = LevelController.Instance.GetFollowersSpawnerPositionSortedPercentage()[0].center;
             List<(Difficulty, Vector3)> chosen = firstTargets.Skip(2).ToList();
             Assert.Contains(chosen, c => c.Item1 == Difficulty.Hard);

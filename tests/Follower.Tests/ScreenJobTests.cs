@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +19,8 @@ namespace Follower.Tests
         [Fact]
         public void SettingsTogglesRemoveAdsCloudAndConsent()
         {
+            // Before any answer the ads SDK has no consent.
+            Assert.False(Advertisements.Instance.UserConsent);
             Call<MenuController>("Settings");
             RunUntil(() => Live<SettingsController>() != null, 5f);
             Run(1f);
@@ -54,6 +57,13 @@ namespace Follower.Tests
             Run(1f);
             Assert.True(MobileController.Instance.IsGDPRConsentConfirmed);
             Assert.True(Advertisements.Instance.UserConsent);
+            Assert.True(UnityEngine.Analytics.Analytics.enabled);
+            Assert.False(UnityEngine.Analytics.Analytics.limitUserTracking);
+
+            // The next launch, ads removed: no banner.
+            Advertisements.Instance.HideBanner();
+            Restart();
+            Assert.False(Advertisements.Instance.IsBannerVisible);
         }
 
         private void OpenShop()
@@ -71,10 +81,17 @@ namespace Follower.Tests
         [Fact]
         public void ShopPurchasesRefusedUnpaidCreditedPaid()
         {
+            // The winter bundle on sale for 1 day 2 hours 3 minutes and 30 seconds more.
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            RemoteVars.Add("winter2018", "start", now - 60);
+            RemoteVars.Add("winter2018", "finish", now + 93810);
             OpenShop();
             ShopCoinUI coin = Object.FindObjectsOfType<ShopCoinUI>().First(c => c.gameObject.activeInHierarchy);
             Scenes.Click(coin.name);
             Live<ShopController>().userInterface.tabLayout.tab[0].button.onClick.Invoke();
+            Run(0.1f);
+            ShopBundleUI winter = Object.FindObjectsOfType<ShopBundleUI>().First(b => b.shopBundle != null && b.shopBundle.id == "bundle.winter2018");
+            Assert.StartsWith("1D 2H 3M ", winter.textStatus.text);
             ShopBundleUI bundle = Object.FindObjectsOfType<ShopBundleUI>().First(c => c.transform.parent != null);
             bundle.GetComponent<Button>().onClick.Invoke();
             Run(0.5f);
@@ -225,11 +242,21 @@ namespace Follower.Tests
             Assert.Equal(vibration, MobileController.Instance.IsVibrationEnabled);
 
             int played = Logged("Ads: interstitial played");
+            List<bool> shown = new List<bool>();
             for (int i = 0; i < 6; i++)
             {
-                MobileController.Instance.ShowInterstitialAd(ok => { });
+                MobileController.Instance.ShowInterstitialAd(ok => shown.Add(ok));
             }
             Assert.InRange(Logged("Ads: interstitial played") - played, 1, 5);
+            // One answer a call: true for each interstitial played.
+            Assert.Equal(6, shown.Count);
+            Assert.Equal(Logged("Ads: interstitial played") - played, shown.Count(ok => ok));
+
+            // A rewarded video closed before its end answers false.
+            Advertisements.playToEnd = false;
+            List<bool> rewarded = new List<bool>();
+            MobileController.Instance.ShowRewardedAd(ok => rewarded.Add(ok), "test");
+            Assert.Equal(new[] { false }, rewarded);
 
             RemoteVars.Add("test_event", "start", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60);
             RemoteVars.Add("test_event", "finish", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 60);

@@ -63,8 +63,9 @@ namespace Follower.Tests
 
         /// <summary>
         /// Static state that outlives Engine.Reset, put back through public API: launcher
-        /// progress listener, open native dialogs, the save store, the test store's paying
-        /// switch, ad availability, scheduled notifications, and the Random seed.
+        /// progress listener, open native dialogs, the level structure, the save store, the test
+        /// store's paying switch, ad availability and early closing, scheduled notifications, and
+        /// the Random seed.
         /// </summary>
         public static void ResetStatics()
         {
@@ -74,12 +75,14 @@ namespace Follower.Tests
             MobileGame.Tracker.onUserPropertiesUpdated = null;
             MobileGame.Tracker.onUserPropertiesReady = null;
             MenuController.loadGacha = false;
+            UserData.usingNewLevelUpData = false;
             while (MNPopup.Dismiss())
             {
             }
             SecurePrefs.Clear();
             TestStore.SetPaying(false);
             Advertisements.adsAvailable = true;
+            Advertisements.playToEnd = true;
             UTNotifications.Manager.Instance.CancelAllNotifications();
             UnityEngine.Random.InitState(Seed);
         }
