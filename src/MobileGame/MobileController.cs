@@ -322,7 +322,7 @@ namespace MobileGame
                 }
             }
             isSecurePrefsLoaded = true;
-            if (HasRemoveAds == false) { Advertisements.Instance.ShowBanner(BannerPosition.BOTTOM, BannerType.SmartBanner); }
+            if (HasRemoveAds == false) { ShowBannerAdmob(); }
 
             if (!SecurePrefs.HasKey(PrefsUserSegmentClass))
             {
