@@ -791,9 +791,9 @@ namespace Follower {
       var animationDuration = 0.25f;
       var totalSequenceDelay = 0f;
 
-      Sequence sequence = DOTween.Sequence(); 
-          
       yield return new WaitForSeconds(2f);
+
+      Sequence sequence = DOTween.Sequence();
 
       foreach (var text in killAnnouncementTextTitles) {
         sequence.Insert(totalSequenceDelay, Utility.Hide(text.gameObject, text.rectTransform.DOScale(0, (animationDuration / 2f))));

@@ -1071,7 +1071,7 @@ namespace Follower {
                 buttonCosmeticFree.transform.DOScale(0, 0.25f).SetEase(Ease.InBack);
 
             }
-            if (buttonPreviousCosmetic.transform.localScale.x > 0) {
+            if (buttonCosmeticPremium.transform.localScale.x > 0) {
                 buttonCosmeticPremium.transform.DOKill();
                 buttonCosmeticPremium.transform.DOScale(0, 0.25f).SetEase(Ease.InBack);
             }

@@ -16,9 +16,9 @@ namespace Follower
         /// </summary>
         public static Condition GetCondition(this NPC npc)
         {
-            FollowerComponent nearFollower = npc.NearbyMagnet;
             if (npc != null)
             {
+                FollowerComponent nearFollower = npc.NearbyMagnet;
                 try
                 {
                     // A null target means nothing nearby. This wins over every other outcome.

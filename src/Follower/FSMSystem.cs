@@ -106,14 +106,14 @@ namespace Follower
                 return;
             }
 
-            // Update the currentStateID and currentState
-            currentStateID = id;
+            // Update the currentStateID and currentState, only when the target state was added.
             // The outgoing state's DoBeforeLeaving runs before the swap, then the new state's
             // DoBeforeEntering runs, in that order.
             foreach (FSMState state in states)
             {
-                if (state.ID == currentStateID)
+                if (state.ID == id)
                 {
+                    currentStateID = id;
                     // Do the post processing of the state before setting the new one
                     currentState.DoBeforeLeaving();
 

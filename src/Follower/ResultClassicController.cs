@@ -1100,7 +1100,7 @@ namespace Follower
                 if (allInstantiatedGameObject[i] != null)
 				{
                     Destroy(allInstantiatedGameObject[i]);
-                    allInstantiatedGameObject.RemoveAt(0);
+                    allInstantiatedGameObject.RemoveAt(i);
 				}
 				else
 				{

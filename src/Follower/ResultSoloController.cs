@@ -170,7 +170,7 @@ namespace Follower
 
         /// <summary>
         /// The index only moves past null entries, which stay in the list; each live object is
-        /// destroyed and the front element is removed.
+        /// destroyed and removed from the list.
         /// </summary>
         public void DestroyAllObject()
         {
@@ -179,7 +179,7 @@ namespace Follower
                 if (allInstantiatedGameObject[i] != null)
                 {
                     Destroy(allInstantiatedGameObject[i]);
-                    allInstantiatedGameObject.RemoveAt(0);
+                    allInstantiatedGameObject.RemoveAt(i);
                 }
                 else
                 {

@@ -388,10 +388,11 @@ namespace Follower
                         if (Shop.IsBundleLimited(shopBundle))
                         {
                             ShopBundleLimited shopBundleLimited = (ShopBundleLimited)shopBundle;
-                            // Limited bundles appear only inside their promo window; a skipped one
-                            // leaves its instantiated object unparented in the scene.
+                            // Limited bundles appear only inside their promo window; a skipped one's
+                            // instantiated object is destroyed.
                             if (!shopBundleLimited.IsLimitedPromoStarted() || shopBundleLimited.IsLimitedPromoExpired())
                             {
+                                Destroy(bundleObject);
                                 continue;
                             }
                         }
