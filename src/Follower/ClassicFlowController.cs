@@ -3,7 +3,6 @@ using TMPro;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityEngine.Events;
 using DG.Tweening;
 using Five;
 using MobileGame;
@@ -632,12 +631,11 @@ namespace Follower {
       // Check if player is killed
       // Check if other players are killed, besides 1
       bool isGameEnd = false;
-      bool isRealPlayerKilled = true;
-      // Despite its name, isRealPlayerKilled is false when the human is dead. It is passed to
-      // EndGame as bypassRevive, so a human death can still offer a revive, while a round ended by
-      // bots being eliminated goes straight to the results.
+      bool bypassRevive = true;
+      // bypassRevive is false when the human is dead, so a human death can still offer a revive,
+      // while a round ended by bots being eliminated goes straight to the results.
       if (!player.gameObject.activeSelf) {
-        isRealPlayerKilled = false;
+        bypassRevive = false;
         isGameEnd = true;
       }
 
@@ -655,7 +653,7 @@ namespace Follower {
       }
 
       if (isGameEnd) {
-        EndGame(isRealPlayerKilled);
+        EndGame(bypassRevive);
       }
     }
 
@@ -907,8 +905,8 @@ namespace Follower {
         return;
       }
 
-      var winCoins = 1;
-      var loseCoins = 2;
+      var experienceGain = 1;
+      var coinGain = 2;
 
       // The first end-of-round call offers a revive instead of finishing. Setting gameStopped
       // halts the timeout check and the elimination check, and clearing isRevivable makes sure the
@@ -950,10 +948,10 @@ namespace Follower {
         }
 
         var playerRank = 0;
-        var allPlayers = allPlayersSortByScore.ToArray();
+        var sortedPlayers = allPlayersSortByScore.ToArray();
 
-        for (int i = 0; i < allPlayers.Length; i++) {
-          if (!allPlayers[i].IsBot) {
+        for (int i = 0; i < sortedPlayers.Length; i++) {
+          if (!sortedPlayers[i].IsBot) {
             playerRank = i + 1;
             if (i != 0) {
               if (Singleton<HolidayEventController>.Instance != null && Singleton<HolidayEventController>.Instance.IsActive) {
@@ -971,18 +969,18 @@ namespace Follower {
 
         // Rewards go by the human player's position in the final ranking. Positions from the 6th
         // down give the default of 1 and 2.
-        for (int i = 0; i < allPlayers.Length; i++) {
-          if (!allPlayers[i].IsBot) {
+        for (int i = 0; i < sortedPlayers.Length; i++) {
+          if (!sortedPlayers[i].IsBot) {
             switch (i) {
-              case 0: winCoins = 20; loseCoins = 20; break;
-              case 1: winCoins = 10; loseCoins = 10; break;
-              case 2: winCoins = 5; loseCoins = 5; break;
-              case 3: winCoins = 2; loseCoins = 3; break;
-              case 4: winCoins = 2; loseCoins = 3; break;
-              case 5: winCoins = 1; loseCoins = 2; break;
-              case 6: winCoins = 1; loseCoins = 2; break;
-              case 7: winCoins = 1; loseCoins = 2; break;
-              default: winCoins = 1; loseCoins = 2; break;
+              case 0: experienceGain = 20; coinGain = 20; break;
+              case 1: experienceGain = 10; coinGain = 10; break;
+              case 2: experienceGain = 5; coinGain = 5; break;
+              case 3: experienceGain = 2; coinGain = 3; break;
+              case 4: experienceGain = 2; coinGain = 3; break;
+              case 5: experienceGain = 1; coinGain = 2; break;
+              case 6: experienceGain = 1; coinGain = 2; break;
+              case 7: experienceGain = 1; coinGain = 2; break;
+              default: experienceGain = 1; coinGain = 2; break;
             }
             break;
           }
@@ -990,14 +988,14 @@ namespace Follower {
 
         long buffStart = SecurePrefs.GetLong("user_buff_start");
         if (buffStart > 0) {
-          // 6,000,000,000 ticks at 100 ns per tick is 600 seconds, so the coin boost lasts ten
+          // 6,000,000,000 ticks at 100 ns per tick is 600 seconds, so the reward boost lasts ten
           // minutes from the stored start time. Once it has run out, the start time is reset to 0
           // and saved, so later rounds skip this check.
           if (System.DateTime.UtcNow.Ticks - buffStart < 6000000000L) {
             // Integer division adds a quarter, rounded down. For example 20 becomes 25 and 10
             // becomes 12, while 2 or 3 gain nothing because 2 / 4 and 3 / 4 are both 0.
-            winCoins += winCoins / 4;
-            loseCoins += loseCoins / 4;
+            experienceGain += experienceGain / 4;
+            coinGain += coinGain / 4;
           } else {
             SecurePrefs.SetLong("user_buff_start", 0);
             MobileController.Instance.SaveProgress();
@@ -1037,8 +1035,8 @@ namespace Follower {
         SecurePrefs.SetInt("acc_classic", newTotalWins);
         // totalPlay already includes this round, so it is never zero here. For example 3 wins in 4
         // rounds gives 0.75.
-        var resultPercentage = (float)newTotalWins / (float)totalPlay; 
-        SecurePrefs.SetFloat("wr_classic_play", resultPercentage);
+        var winRate = (float)newTotalWins / totalPlay; 
+        SecurePrefs.SetFloat("wr_classic_play", winRate);
 
         if (isPlayerWin) {
           SecurePrefs.AddInt("user_total_win", 1);
@@ -1054,7 +1052,7 @@ namespace Follower {
         }
 
         // Add coin
-        SecurePrefs.AddLong("tk_coin", loseCoins);
+        SecurePrefs.AddLong("tk_coin", coinGain);
         MobileController.Instance.SaveProgress();
 
         var delay = 0f;
@@ -1065,12 +1063,12 @@ namespace Follower {
 
         // Show chest
         if (SceneSingleton<GameController>.Instance.ShouldShowChest) {
-          ShowChestScreen(isPlayerWin, winCoins, loseCoins, delay);
+          ShowChestScreen(isPlayerWin, experienceGain, coinGain, delay);
         } else {
-          ShowResultScreen(isPlayerWin, winCoins, loseCoins, delay, shouldShowRewardedAds);
+          ShowResultScreen(isPlayerWin, experienceGain, coinGain, delay, shouldShowRewardedAds);
         }
 
-        Tracker.Instance.Log("player.endGame", Tracker.PayloadBasic(), AppController.PayloadEndGame(loseCoins, playerRank, player.killCount));
+        Tracker.Instance.Log("player.endGame", Tracker.PayloadBasic(), AppController.PayloadEndGame(coinGain, playerRank, player.killCount));
 
         // Elapsed seconds, rounded down, from totalGameTimer, which is the remote round length set
         // at initialisation.

@@ -1,4 +1,3 @@
-using Unity.Entities;
 using UnityEngine;
 
 namespace Follower

@@ -18,8 +18,6 @@ namespace Follower
 
         protected override void OnUpdate()
         {
-            float deltaTime = Time.deltaTime;
-
             foreach (var entity in GetEntities<Filter>())
             {
                 // Disabled components keep their previous hit count and buffer contents.

@@ -47,17 +47,17 @@ namespace Follower
             for (var i = 0; i < totalSpawn; i++)
             {
                 var chosenSpawner = UnityEngine.Random.Range(0, spawnPositions.Count);
-                var gameObject = GameObject.Instantiate(prefab);
+                var snowman = GameObject.Instantiate(prefab);
                 // The offset is a random point in a flat disc of the spawner's radius, placed on
                 // the XZ plane.
-                var position = UnityEngine.Random.insideUnitCircle * spawnPositions[chosenSpawner].radius;
-                gameObject.transform.position = spawnPositions[chosenSpawner].center + new Vector3(position.x, 0, position.y);
-                gameObject.transform.rotation = Quaternion.identity;
-                gameObject.transform.localScale = Vector3.one * 0.5f;
-                gameObject.SetActive(true);
+                var offset = UnityEngine.Random.insideUnitCircle * spawnPositions[chosenSpawner].radius;
+                snowman.transform.position = spawnPositions[chosenSpawner].center + new Vector3(offset.x, 0, offset.y);
+                snowman.transform.rotation = Quaternion.identity;
+                snowman.transform.localScale = Vector3.one * 0.5f;
+                snowman.SetActive(true);
                 
                 // Registered with GameController so it can track the spawned objects.
-                SceneSingleton<GameController>.Instance.AddToInstantiatedList(gameObject);
+                SceneSingleton<GameController>.Instance.AddToInstantiatedList(snowman);
 
                 spawnPositions.RemoveAt(chosenSpawner);
             }

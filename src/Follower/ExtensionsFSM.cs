@@ -1,4 +1,3 @@
-using Five;
 using UnityEngine;
 
 #pragma warning disable IDE1006, RCS1110

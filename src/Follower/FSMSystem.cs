@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 #pragma warning disable IDE1006, RCS1110, RCS1135
 

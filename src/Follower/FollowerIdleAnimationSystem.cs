@@ -19,32 +19,32 @@ namespace Follower
         {
             float deltaTime = Time.deltaTime;
 
-            foreach (var spawnpoint in GetEntities<Filter>())
+            foreach (var follower in GetEntities<Filter>())
             {
-                if (spawnpoint.data.systemEnabled)
+                if (follower.data.systemEnabled)
                 {
                     // float.MaxValue marks a timer that has never run. The first wait is drawn
                     // from 0 to max, which staggers followers that became visible together.
-                    if (spawnpoint.data.animationTimer == float.MaxValue)
+                    if (follower.data.animationTimer == float.MaxValue)
                     {
-                        spawnpoint.data.animationTimer = Random.Range(0f, spawnpoint.data.maxAnimationTimer);
+                        follower.data.animationTimer = Random.Range(0f, follower.data.maxAnimationTimer);
                     }
-                    spawnpoint.data.animationTimer -= deltaTime;
-                    if (spawnpoint.data.animationTimer <= 0)
+                    follower.data.animationTimer -= deltaTime;
+                    if (follower.data.animationTimer <= 0)
                     {
-                        spawnpoint.data.animationTimer = Random.Range(spawnpoint.data.minAnimationTimer, spawnpoint.data.maxAnimationTimer);
+                        follower.data.animationTimer = Random.Range(follower.data.minAnimationTimer, follower.data.maxAnimationTimer);
 
                         // The tween is built once with auto-kill off so later hops can restart it
                         // instead of allocating a new one.
-                        if (spawnpoint.data.tween == null)
+                        if (follower.data.tween == null)
                         {
                             // The tween punches child 0, the visual, so the root's physics
                             // position is left alone.
-                            spawnpoint.data.tween = spawnpoint.transform.GetChild(0).DOPunchPosition(Vector3.up * spawnpoint.data.jumpPower, 0.5f, 1, 1f).SetAutoKill(false);
+                            follower.data.tween = follower.transform.GetChild(0).DOPunchPosition(Vector3.up * follower.data.jumpPower, 0.5f, 1, 1f).SetAutoKill(false);
                         }
                         else
                         {
-                            spawnpoint.data.tween.Restart();
+                            follower.data.tween.Restart();
                         }
                     }
                 }

@@ -1,10 +1,8 @@
-using Five;
 using Unity.Collections;
 using Unity.Entities;
 using Unity.Jobs;
 using Unity.Mathematics;
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 namespace Follower
 {
@@ -43,11 +41,11 @@ namespace Follower
                 float2 diff = targetsPosition[i] - followersPosition[i];
                 // Half the distance to the slot serves as the pull strength, so far followers are
                 // pulled harder.
-                float keyPressed = math.length(diff) * 0.5f;
+                float pullStrength = math.length(diff) * 0.5f;
 
                 // The collider turns off once the half-distance reaches 3, i.e. a real distance of
                 // 6 or more, so stragglers can catch up without colliding.
-                if (keyPressed >= maxDistanceBetweenPlayerAndFollower)
+                if (pullStrength >= maxDistanceBetweenPlayerAndFollower)
                 {
                     isColliderEnabled[i] = 0;
                 }
@@ -58,13 +56,13 @@ namespace Follower
 
                 // Within 0.1 units of the slot the pull is zeroed, which stops jitter around the
                 // target.
-                if (keyPressed < 0.05f)
+                if (pullStrength < 0.05f)
                 {
-                    keyPressed = 0;
+                    pullStrength = 0;
                 }
 
                 float baseSpeed = followersSeed[i] * followerBaseSpeed;
-                float2 direction = math.normalize(diff) * keyPressed;
+                float2 direction = math.normalize(diff) * pullStrength;
 
                 followersVelocity[i] += new float2(direction.x * baseSpeed, direction.y * baseSpeed);
                 // Damps velocity by 20% every frame so followers settle instead of orbiting.
@@ -88,25 +86,25 @@ namespace Follower
         {
             for (int i = 0; i < filter.Length; i++)
             {
-                int totalFollowerWillSpawn = filter.data[i].player.FollowersList.Count;
+                int followerCount = filter.data[i].player.FollowersList.Count;
 
-                if (totalFollowerWillSpawn > 0)
+                if (followerCount > 0)
                 {
                     // These are temp arrays sized per player and disposed at the end of this same
                     // iteration. The job is completed before disposal.
-                    followersPosition = new NativeArray<float2>(totalFollowerWillSpawn,
+                    followersPosition = new NativeArray<float2>(followerCount,
                         Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
-                    followersVelocity = new NativeArray<float2>(totalFollowerWillSpawn,
+                    followersVelocity = new NativeArray<float2>(followerCount,
                         Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
-                    targetsPosition = new NativeArray<float2>(totalFollowerWillSpawn,
+                    targetsPosition = new NativeArray<float2>(followerCount,
                         Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
-                    followersSeed = new NativeArray<float>(totalFollowerWillSpawn,
+                    followersSeed = new NativeArray<float>(followerCount,
                         Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
-                    isColliderEnabled = new NativeArray<int>(totalFollowerWillSpawn,
+                    isColliderEnabled = new NativeArray<int>(followerCount,
                         Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
 
                     // Slots fill concentric rings: first 11 slots at radius 0.7, then 19 at 1.1,
@@ -159,7 +157,7 @@ namespace Follower
                         maxDistanceBetweenPlayerAndFollower = maxDistanceBetweenPlayerAndFollower
                     };
 
-                    jobHandle = calculateJob.Schedule(totalFollowerWillSpawn, 64);
+                    jobHandle = calculateJob.Schedule(followerCount, 64);
 
                     // Completed at once because the results are read right below and the arrays
                     // are temp allocations.

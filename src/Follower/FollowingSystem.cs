@@ -1,7 +1,4 @@
 using Unity.Entities;
-using Unity.Mathematics;
-using Unity.Collections;
-using Unity.Jobs;
 
 namespace Follower
 {

@@ -80,7 +80,7 @@ public class GachaController : SceneSingleton<GachaController>
         buttonSpin.transform.DOComplete();
         buttonSpin.transform.DOScale(0, 0.2f);
 
-        float tickTime = 0;
+        float degreesSinceTick = 0;
         float lastRotation = wheel.transform.eulerAngles.z;
         float rotation = Random.Range(0, 360f);
         // Spins 8 or 9 full turns plus the random angle. The negative sign means the wheel turns
@@ -92,22 +92,22 @@ public class GachaController : SceneSingleton<GachaController>
         {
             // Adds up degrees turned and plays a tick every 50 degrees, so ticks slow down as the
             // ease-out slows the wheel.
-            float ch = Mathf.Abs(wheel.transform.rotation.eulerAngles.z - lastRotation);
+            float rotationDelta = Mathf.Abs(wheel.transform.rotation.eulerAngles.z - lastRotation);
             lastRotation = wheel.transform.rotation.eulerAngles.z;
 
-            tickTime += ch;
-            if (tickTime >= 50)
+            degreesSinceTick += rotationDelta;
+            if (degreesSinceTick >= 50)
             {
                 Singleton<AudioManager>.Instance.Play(soundSpin, Random.Range(0.5f, 1f));
-                tickTime = 0;
+                degreesSinceTick = 0;
             }
         });
 
-        int totalPrices = 6;
-        float degreePerPrices = 360f / totalPrices;
+        int totalPrizes = 6;
+        float degreesPerPrize = 360f / totalPrizes;
         // The prize comes from the final angle across 6 segments of 60 degrees. For example, start
         // 100 plus spin 50 gives 150, which falls in segment 2, so index 3 pays 20 coins.
-        int prizeIndex = totalPrices - Mathf.FloorToInt(((startRotation + rotation) % 360) / degreePerPrices) - 1;
+        int prizeIndex = totalPrizes - Mathf.FloorToInt(((startRotation + rotation) % 360) / degreesPerPrize) - 1;
 
 		coins = 0;
 		switch (prizeIndex)

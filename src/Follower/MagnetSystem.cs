@@ -1,8 +1,5 @@
-using System;
-using Five;
 using Unity.Entities;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Follower
 {

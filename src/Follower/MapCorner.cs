@@ -19,17 +19,17 @@ namespace Follower
         {
             if (!isEnabled || hitByPlayer) return;
 
-            var player_ = other.gameObject.GetComponent<Player>();
+            var enteringPlayer = other.gameObject.GetComponent<Player>();
 
 
-            if (player_ != null)
+            if (enteringPlayer != null)
             {
                 // A bot contact leaves hitByPlayer false, so the corner stays open for a human
                 // player.
-                hitByPlayer = !player_.IsBot;
+                hitByPlayer = !enteringPlayer.IsBot;
                 if (hitByPlayer)
                 {
-                    player = player_;
+                    player = enteringPlayer;
                     isEnabled = false;
                     col.enabled = false;
                 }

@@ -1,5 +1,3 @@
-using System;
-
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -85,8 +83,8 @@ namespace Follower
 
 		private int mask;
 		private int maskBoundary;
-		private int[] currentMaskFollowers;
-		private int currentMask;
+		private int[] savedFollowerLayers;
+		private int savedPlayerLayer;
 
 		#endregion
 
@@ -266,13 +264,11 @@ namespace Follower
 							{
 								if (direction.x * direction.x > direction.z * direction.z)
 								{
-									var absolueteZ = direction.x;
-									destination = Vector3.forward * absolueteZ;
+									destination = Vector3.forward * direction.x;
 								}
 								else
 								{
-									var absolueteZ = direction.z;
-									destination = Vector3.right * absolueteZ;
+									destination = Vector3.right * direction.z;
 								}
 							}
 						}
@@ -416,7 +412,7 @@ namespace Follower
 				
 			// Sized by the total follower count, because DisableRaycastFollowers stores one layer
 			// per follower of this bot.
-			currentMaskFollowers = new int[GameController.Instance.TotalFollowers];
+			savedFollowerLayers = new int[GameController.Instance.TotalFollowers];
 		}
 
 		private void Update()
@@ -434,9 +430,7 @@ namespace Follower
 				{
 					// A lost target that is still wanted (TargetPlayerFollowerMore) is kept for
 					// about 2 more seconds before being dropped.
-					Condition condition = this.GetCondition();
-
-					if(condition != Condition.TargetPlayerFollowerMore)
+					if(this.GetCondition() != Condition.TargetPlayerFollowerMore)
 					{
 						nearbyMagnet = null;
 						runawayTimer = 0;
@@ -460,7 +454,7 @@ namespace Follower
 			var y = detectionRadius * Mathf.Sin(theta);
 
 			Vector3 pos = transform.position + new Vector3(x, 0, y);
-			Vector3 newPos = pos;
+			Vector3 startPos = pos;
 
 			for (theta = 0.1f; theta < Mathf.PI * 2; theta += 0.1f)
 			{
@@ -472,7 +466,7 @@ namespace Follower
 				pos = newpos;
 			}
 
-			Debug.DrawLine(pos, newPos);
+			Debug.DrawLine(pos, startPos);
 
 			#region Timer
 
@@ -610,9 +604,9 @@ namespace Follower
 									// Weaker leaders with too few followers relative to this bot
 									// are skipped; the rest count as 8 times closer, so they are
 									// preferred.
-									var ratio = currentLeaderDetection.FollowersCount < PlayerInstance.FollowersCount / (10 * (PlayerInstance.FollowersCount / 2 + 50) / 100);
+									var tooFewFollowers = currentLeaderDetection.FollowersCount < PlayerInstance.FollowersCount / (10 * (PlayerInstance.FollowersCount / 2 + 50) / 100);
 
-									if (!ratio)
+									if (!tooFewFollowers)
 									{
 										distance /= 8f;
 									}
@@ -667,8 +661,8 @@ namespace Follower
 		}
 
 		/// <summary>
-		/// magnitudeTreshold is compared with squared distance in the direct mode but with
-		/// unsquared squared distance on the NavMesh corners.
+		/// magnitudeTreshold is compared with the distance in the direct mode but with the
+		/// squared distance on the NavMesh corners.
 		/// </summary>
 		public void GoTo(float magnitudeTreshold)
 		{
@@ -696,7 +690,7 @@ namespace Follower
 
 						float angle = Mathf.Atan2(velocity.x, velocity.z) * Mathf.Rad2Deg;
 
-						Vector3 curPos = PlayerInstance.Transform.forward.normalized;
+						Vector3 forward = PlayerInstance.Transform.forward.normalized;
 						targetQuat = Quaternion.Euler(0f, angle, 0f);
 
 						PlayerInstance.Transform.rotation = Quaternion.Lerp(PlayerInstance.Transform.rotation, targetQuat,
@@ -704,7 +698,7 @@ namespace Follower
 
 						// Movement always uses the current facing; rotation eases toward the
 						// target, so turns are gradual and scaled by difficulty and remote config.
-						PlayerInstance.Move(curPos * velocityModifier);
+						PlayerInstance.Move(forward * velocityModifier);
 					}
 				}
 			}
@@ -740,13 +734,13 @@ namespace Follower
 					
 					float angle = Mathf.Atan2(velocity.x, velocity.z) * Mathf.Rad2Deg;
 
-					Vector3 curPos = PlayerInstance.Transform.forward.normalized;
+					Vector3 forward = PlayerInstance.Transform.forward.normalized;
 					targetQuat = Quaternion.Euler(0f, angle, 0f);
 
 					PlayerInstance.Transform.rotation = Quaternion.Lerp(PlayerInstance.Transform.rotation, targetQuat,
 						Time.deltaTime * turningRateModifier * turningRateScale);
 
-					PlayerInstance.Move(curPos * velocityModifier);
+					PlayerInstance.Move(forward * velocityModifier);
 				}
 			}
 		}
@@ -781,23 +775,23 @@ namespace Follower
 		/// </summary>
 		private void DisableRaycastFollowers(Player player)
 		{
-			currentMask = player.gameObject.layer;
+			savedPlayerLayer = player.gameObject.layer;
 			player.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
 			for (var i = 0; i < player.FollowersList.Count; i++)
 			{
-				currentMaskFollowers[i] = player.FollowersList[i].gameObject.layer;
+				savedFollowerLayers[i] = player.FollowersList[i].gameObject.layer;
 				player.FollowersList[i].gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 			}
 		}
 
 		public void EnableRaycastFollower(Player player)
 		{
-			player.gameObject.layer = currentMask;
+			player.gameObject.layer = savedPlayerLayer;
 
 			for (var i = 0; i < player.FollowersList.Count; i++)
 			{
-				player.FollowersList[i].gameObject.layer = currentMaskFollowers[i];
+				player.FollowersList[i].gameObject.layer = savedFollowerLayers[i];
 			}
 		}
 

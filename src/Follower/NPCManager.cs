@@ -56,17 +56,17 @@ namespace Follower
                         // Int Random.Range excludes its upper bound. Difficulties other than Easy
                         // and Normal pick from the first tenth of the sorted list. With 30 points
                         // that is index 0 to 2, Normal 3 to 29 and Easy 6 to 29.
-                        var range = Random.Range(0, length / 10);
+                        var index = Random.Range(0, length / 10);
                         switch (npc.Difficulty)
                         {
                             case Difficulty.Easy:
-                                range = Random.Range(length / 5, length);
+                                index = Random.Range(length / 5, length);
                                 break;
                             case Difficulty.Normal:
-                                range = Random.Range(length / 10, length);
+                                index = Random.Range(length / 10, length);
                                 break;
                         }
-                        npc.TargetSpawnPosition = sortedBasedOnCurveValue[range].center;
+                        npc.TargetSpawnPosition = sortedBasedOnCurveValue[index].center;
                     }
                     else
                     {
