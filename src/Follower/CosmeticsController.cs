@@ -251,10 +251,8 @@ namespace Follower {
                 allPlayerIdleComponent.Add(idleComponent);
 
                 //Fill the player current and original position
-                var tempPos = mesh.transform.localPosition;
-                allPlayerOriginalPos.Add(tempPos);
-                var tempScale = mesh.transform.localScale;
-                allPlayerOriginalScale.Add(tempScale);
+                allPlayerOriginalPos.Add(mesh.transform.localPosition);
+                allPlayerOriginalScale.Add(mesh.transform.localScale);
 
                 // The meshes start at scale 0. AnimatePlayers sets them back to their saved scale
                 // after the intro.
@@ -342,12 +340,12 @@ namespace Follower {
             UpdatePlayerCircle(circleID);
 
             //Select correct cosmetic in cosmetic
-            bool isCosmetic = true;
+            bool notInFreeList = true;
 
             for (int i = 0; i < allCosmeticsFree.Count; i++) {
                 var cos = allCosmeticsFree[i];
                 if (cos.id == cosmeticID) {
-                    isCosmetic = false;
+                    notInFreeList = false;
                     selectedCosmeticData = new SelectedCosmeticData {
                         type = CosmeticsBase.RarityType.Free,
                             selectedList = allCosmeticsFree,
@@ -357,7 +355,7 @@ namespace Follower {
                 }
             }
 
-            if (isCosmetic) {
+            if (notInFreeList) {
                 for (int i = 0; i < allCosmeticsPremium.Count; i++) {
                     var cos = allCosmeticsPremium[i];
                     if (cos.id == cosmeticID) {
@@ -742,16 +740,16 @@ namespace Follower {
 
                 // The loop index is copied into a local. Each completion callback then restores
                 // the idle values of its own mesh.
-                int cosmeticIndex = i;
+                int meshIndex = i;
                 mesh.transform.localScale = allPlayerOriginalScale[i];
 
                 // The mesh drops from playerAnimationYOffset above its saved position. With 0.5 it
                 // starts 0.5 units higher and falls back in 0.25 s. Only then are the saved idle
                 // settings restored and idle motion turned back on.
                 mesh.transform.DOLocalMove(allPlayerOriginalPos[i], 0.25f, false).OnComplete(() => {
-                    var idleComponent = allPlayerIdleComponent[cosmeticIndex];
+                    var idleComponent = allPlayerIdleComponent[meshIndex];
 
-                    var original = originalIdleComponentValues[cosmeticIndex];
+                    var original = originalIdleComponentValues[meshIndex];
                     idleComponent.minAnimationTimer = original.minTimer;
                     idleComponent.maxAnimationTimer = original.maxTimer;
                     idleComponent.jumpPower = original.power;
@@ -983,7 +981,6 @@ namespace Follower {
                 if (success) {
                     Five.Singleton<AppController>.Instance.IncrementWatchAdsMission();
 
-                    string key = string.Empty;
                     CosmeticsBase data = null;
 
                     if (typeIndex == 0) {
@@ -1089,7 +1086,6 @@ namespace Follower {
         }
 
         void OnWatchFreeCoinFromShop() {
-            string key = string.Empty;
             CosmeticsBase data = null;
 
             if (typeIndex == 0) {

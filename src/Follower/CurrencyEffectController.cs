@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Follower;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

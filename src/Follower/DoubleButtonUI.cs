@@ -1,5 +1,3 @@
-using System;
-using Five;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Five;
-using UnityEngine;
 
 namespace Follower
 {

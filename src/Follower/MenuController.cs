@@ -267,8 +267,7 @@ namespace Follower
                         index = 0;
                     }
 
-                    var info = promoInfoList[index];
-                    actions.Enqueue(new PromoAction(info.sceneName));
+                    actions.Enqueue(new PromoAction(promoInfoList[index].sceneName));
 
                     found = true;
                 }

@@ -84,21 +84,21 @@ namespace Follower
 				//We only want to kick off ad loading when frame is in the view
 				if (!initialized)
 				{
-					var isInitialized = true;
+					var canPreload = true;
 
 					// Loading waits for GDPR consent where it applies and for preload permission;
 					// until then it is retried every frame.
 					if (Singleton<MobileGame.MobileController>.Instance.IsGDPRApplicable && !Singleton<MobileGame.MobileController>.Instance.IsGDPRConsentConfirmed)
 					{
-						isInitialized = false;
+						canPreload = false;
 					}
 
 					if(!Singleton<MobileGame.MobileController>.Instance.IsAllowedToPreloadAds)
                     {
-						isInitialized = false;
+						canPreload = false;
                     }
 
-					if (isInitialized)
+					if (canPreload)
 					{
 						MobileGame.UI.CrossPromo.Thumbnail.Preload(false);
 						initialized = true;

@@ -62,7 +62,7 @@ namespace Follower
         public void Initialize(int playerLevel, int playerProgress, int nextLevelRequirement)
         {
             this.levelValue.text = playerLevel.Format();
-            sliderProgress.value = (float)playerProgress/ (float)nextLevelRequirement;
+            sliderProgress.value = (float)playerProgress/ nextLevelRequirement;
         }
 
         public void Show(long experiencePlayer, int experienceGain)
@@ -117,7 +117,7 @@ namespace Follower
                 UpdateRank(playerLevel);
                 // Levels are stored from 0 but shown from 1.
                 this.levelValue.text = (playerLevel + 1).Format();
-                sliderProgress.value = (float)experiencePlayer / (float)playerRequirement;
+                sliderProgress.value = (float)experiencePlayer / playerRequirement;
                 this.textExperience.text = experiencePlayer + "/" + playerRequirement;
             }
             else

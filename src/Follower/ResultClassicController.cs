@@ -256,7 +256,6 @@ namespace Follower
                         }
                     }
 
-                    string killedBy = player.killedBy;
                     int killCount = player.killCount;
 
                     // Builds rich text such as "2<sup>nd</sup> Rank". Every rank above 3 falls to
@@ -659,11 +658,6 @@ namespace Follower
             protected float ShowTwo()
 			{
                 Initialize();
-
-                // The current totals are read before the reveal starts, ahead of any reward being
-                // added.
-                long currentExperience = UserData.Experience;
-                long currentCoin = UserData.Coins;
 
                 float totalSequenceDelay = 0;
 

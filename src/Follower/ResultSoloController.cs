@@ -293,7 +293,6 @@ namespace Follower
                 // Read before the rewards are added, since SpawnExperience runs later in the
                 // sequence; the level panel is then shown from this total.
                 var experienceCurrent = UserData.Experience;
-                var coinCurrent = UserData.Coins;
                 rewardCoins.Initialize(coinGain);
                 rewardExperience.Initialize(experienceGain);
 
@@ -456,11 +455,10 @@ namespace Follower
                         for (int current = 0; current < length; current++)
                         {
                             int value = pointProgressValues[current];
-                            float ratio = ((float)value) / ((float)last);
+                            float ratio = ((float)value) / last;
                             float middleRight = ratio - 0.5f;
 
-                            Vector3 anchoredPosition = Vector3.right * middleRight * this.itself.sizeDelta.x;
-                            anchoredPositions[current] = anchoredPosition;
+                            anchoredPositions[current] = Vector3.right * middleRight * this.itself.sizeDelta.x;
                         }
 
                         this.pointOfInterest.Initialize(anchoredPositions);

@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Follower
 {
@@ -63,13 +62,13 @@ namespace Follower
         public void ToggleSFX()
         {
             Singleton<MobileController>.Instance.ToggleMuteSFX();
-            bool toggleComplete = this.userInterface.ToggleSFX();
+            this.userInterface.ToggleSFX();
         }
 
         public void ToggleBGM()
         {
             Singleton<MobileController>.Instance.ToggleMuteMusic();
-            bool toggleComplete = this.userInterface.ToggleBGM();
+            this.userInterface.ToggleBGM();
         }
         #endregion
 
@@ -217,10 +216,6 @@ namespace Follower
 
                 sequence.Insert(delay, Utility.Show(this.panelSound.self.gameObject, this.panelSound.self.DOScale(this.originalScalePanelSound, this.animationDuration)));
                 delay += this.animationDuration / 2;
-
-                bool shouldShowPanelData = false;
-
-                bool isGDPRApplicable = MobileController.Instance.IsGDPRApplicable;
 
                 sequence.Insert(delay, Utility.Show(this.panelData.self.gameObject, this.panelData.self.DOScale(this.originalScalePanelData, this.animationDuration)));
                 delay += this.animationDuration / 2;

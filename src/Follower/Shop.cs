@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Five;
-
 namespace Follower
 {
     /// <summary>

@@ -45,8 +45,7 @@ namespace Follower
             {
                 textCoin.text = bundle.coinValue.Format();
 
-                var itself1 = textCoin.rectTransform;
-                itself1.localPosition += bundle.textCoinOffset;
+                textCoin.rectTransform.localPosition += bundle.textCoinOffset;
             }
             else
             {
@@ -79,41 +78,41 @@ namespace Follower
             {
                 TimeSpan duration = ((ShopBundleLimited)shopBundle).GetLimitedDuration();
 
-                StringBuilder getTimeString = new StringBuilder();
+                StringBuilder timeText = new StringBuilder();
 
                 // Whole seconds left, clamped at 0, so an expired promo shows zeros instead of
                 // negative values.
-                long giveDurationTime = Convert.ToInt64(Mathf.Max(0f, (float)(duration.Ticks / System.TimeSpan.TicksPerSecond)));
+                long secondsLeft = Convert.ToInt64(Mathf.Max(0f, duration.Ticks / System.TimeSpan.TicksPerSecond));
 
                 // For example, 93784 s gives 1 day, 2 hours, 3 minutes and 4 seconds.
-                long durationDays = giveDurationTime / 60 / 60 / 24;
-                long durationHours = giveDurationTime / 60 / 60 % 24;
-                long durationMinutes = (giveDurationTime % 3600) / 60;
-                long durationSeconds = giveDurationTime % 60;
+                long durationDays = secondsLeft / 60 / 60 / 24;
+                long durationHours = secondsLeft / 60 / 60 % 24;
+                long durationMinutes = (secondsLeft % 3600) / 60;
+                long durationSeconds = secondsLeft % 60;
 
                 // With one day or more left, the display shows days too.
                 if (durationDays > 0)
                 {
-                    getTimeString.Append(durationDays);
-                    getTimeString.Append("D ");
-                    getTimeString.Append(durationHours);
-                    getTimeString.Append("H ");
-                    getTimeString.Append(durationMinutes);
-                    getTimeString.Append("M ");
-                    getTimeString.Append(durationSeconds);
-                    getTimeString.Append("S");
+                    timeText.Append(durationDays);
+                    timeText.Append("D ");
+                    timeText.Append(durationHours);
+                    timeText.Append("H ");
+                    timeText.Append(durationMinutes);
+                    timeText.Append("M ");
+                    timeText.Append(durationSeconds);
+                    timeText.Append("S");
                 }
                 else
                 {
-                    getTimeString.Append(durationHours);
-                    getTimeString.Append("H ");
-                    getTimeString.Append(durationMinutes);
-                    getTimeString.Append("M ");
-                    getTimeString.Append(durationSeconds);
-                    getTimeString.Append("S");
+                    timeText.Append(durationHours);
+                    timeText.Append("H ");
+                    timeText.Append(durationMinutes);
+                    timeText.Append("M ");
+                    timeText.Append(durationSeconds);
+                    timeText.Append("S");
                 }
 
-                textStatus.text = getTimeString.ToString();
+                textStatus.text = timeText.ToString();
             }
         }
     }

@@ -300,7 +300,7 @@ namespace Follower
             {
                 // Coin cards are prefab children reused in order; ids beyond the child count get
                 // no card.
-                int defaultPriceCount = coinsContainer.transform.childCount;
+                int coinCardCount = coinsContainer.transform.childCount;
 
                 if (coins.Length > 0)
                 {
@@ -312,14 +312,14 @@ namespace Follower
                     int coinCount = coins.Length;
 
                     // if odd 
-                    int num = (coinCount % 2 != 0) ? coinCount / 2 + 1 : coinCount / 2;
+                    int rowCount = (coinCount % 2 != 0) ? coinCount / 2 + 1 : coinCount / 2;
 
                     // Padding counted twice, plus 360 for the top bars; for example, padding 20,
                     // cell 300, spacing 10 and 3 rows give 40+360+900+30=1330.
                     float topPaddingUpPocket = gridLayout.padding.top + gridLayout.padding.top + 360 /*PocketBar ++ FreeCoins*/;
 
-                    float sizeParentCoins = gridLayout.cellSize.y * num;
-                    float spacingCoins = gridLayout.spacing.y * num;
+                    float sizeParentCoins = gridLayout.cellSize.y * rowCount;
+                    float spacingCoins = gridLayout.spacing.y * rowCount;
 
                     float resultHeightCoins = topPaddingUpPocket + sizeParentCoins + spacingCoins;
 
@@ -331,7 +331,7 @@ namespace Follower
                 // A child without ShopCoinUI is skipped and that coin id gets no card.
                 for (int i = 0; i < coins.Length; i++)
                 {
-                    if (i < defaultPriceCount)
+                    if (i < coinCardCount)
                     {
                         GameObject go = coinsContainer.transform.GetChild(i).gameObject;
                         ShopCoinUI coin = go.GetComponent<ShopCoinUI>();

@@ -3,8 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 
-using Five;
-
 namespace Follower
 {
     /// <summary>
