@@ -162,8 +162,7 @@ namespace Five
                 return item.text;
             }
 
-            var text = item.text;
-            return dataRegex.Replace(text, m =>
+            return dataRegex.Replace(item.text, m =>
             {
                 // Strips the two braces on each side, e.g. "{{name}}" gives "name"; keys absent
                 // from data become empty.
@@ -192,8 +191,7 @@ namespace Five
                 return item.text;
             }
 
-            var text = item.text;
-            return dataRegex.Replace(text, m =>
+            return dataRegex.Replace(item.text, m =>
             {
                 string key = m.Value.Substring(2, m.Value.Length - 4);
                 return data.ContainsKey(key) ? data[key] : string.Empty;

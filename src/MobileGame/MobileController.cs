@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
@@ -7,11 +6,9 @@ using UnityEngine.Events;
 using Five;
 using Five.Module;
 using UnityEngine.Analytics;
-using UnityEngine.Purchasing;
 using MNPopup = MobileGame.UI.MNPopup;
 using MNRateUsPopup = MobileGame.UI.MNRateUsPopup;
 using MobileGame.UI;
-using System.Text;
 using Five.Module.Launcher;
 
 namespace MobileGame
@@ -80,9 +77,7 @@ namespace MobileGame
         {
             get
             {
-                string path = string.Empty;
-
-                path = PlayerPrefs.GetString("persistentDataPath");
+                string path = PlayerPrefs.GetString("persistentDataPath");
                 if (string.IsNullOrEmpty(path))
                 {
                     path = Application.persistentDataPath;
@@ -369,12 +364,12 @@ namespace MobileGame
             {
                 if (AnalyticsConsent == false) { return; }
 
-                long now = Tracker.PlayTimeTotal / TimeSpan.TicksPerDay;
+                long playTimeDays = Tracker.PlayTimeTotal / TimeSpan.TicksPerDay;
 
                 long userSegmentLaunchDay = SecurePrefs.GetLong(PrefsUserLaunchDay);
-                if (now != userSegmentLaunchDay)
+                if (playTimeDays != userSegmentLaunchDay)
                 {
-                    SecurePrefs.SetLong(PrefsUserLaunchDay, now);
+                    SecurePrefs.SetLong(PrefsUserLaunchDay, playTimeDays);
                 }
             };
             Tracker.onUserPropertiesUpdated += delegate (Dictionary<string, string> userProperties)
@@ -601,7 +596,7 @@ namespace MobileGame
                 {
                     if (isWatchingAd == false)
                     {
-                        long secondsSinceStarted = Tracker.CurrentPlayTimeActive / 10000000L;
+                        long secondsSinceStarted = Tracker.CurrentPlayTimeActive / TimeSpan.TicksPerSecond;
 
                         if (currentSessionState == SessionState.Started &&
                             secondsSinceStarted > 0 &&
@@ -901,30 +896,30 @@ namespace MobileGame
             if (!IsSFXMuted) { AudioManager.Instance.UnmuteSFX(); }
         }
 
-        private void Max_OnAdLoadedEvent(string arg1)
+        private void Max_OnAdLoadedEvent(string adUnitId)
         {
-            if (arg1 == MAX_CROSS_PROMO_BANNER_ANDROID) { return; }
+            if (adUnitId == MAX_CROSS_PROMO_BANNER_ANDROID) { return; }
 
             isBannerAdLoaded = true;
             isBannerAdVisible = true;
 
             if (HasRemoveAds)
             {
-                HideBannerAd(arg1);
+                HideBannerAd(adUnitId);
                 isBannerAdCreated = false;
                 isBannerAdLoaded = false;
                 isBannerAdVisible = false;
             }
 
-            Debug.Log("Max_OnAdLoadedEvent " + arg1);
+            Debug.Log("Max_OnAdLoadedEvent " + adUnitId);
         }
 
-        private void Max_OnAdFailedEvent(string arg1, int arg2)
+        private void Max_OnAdFailedEvent(string adUnitId, int arg2)
         {
             isBannerAdLoaded = false;
             isBannerAdVisible = false;
 
-            Debug.Log("Max_OnAdFailedEvent " + arg1 + " " + arg2);
+            Debug.Log("Max_OnAdFailedEvent " + adUnitId + " " + arg2);
         }
 
         public void ShowInterstitialAd(System.Action<bool> callback)
@@ -1135,8 +1130,7 @@ namespace MobileGame
             try
             {
                 string sysInfo = SystemInfo.operatingSystem;
-                int androidVersion = int.Parse(sysInfo.Substring(sysInfo.IndexOf("-") + 1, 3));
-                return androidVersion;
+                return int.Parse(sysInfo.Substring(sysInfo.IndexOf("-") + 1, 3));
             }
             catch (Exception)
             {

@@ -1,6 +1,4 @@
-using UnityEngine;
 using System;
-using UnityMobileAds;
 
 namespace UnityMobileAds {
 /// <summary>
