@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Component, Behaviour, MonoBehaviour and ScriptableObject.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Five;
-using MobileGame;
 using MobileGame.UI;
 using Xunit;
 using Play;
@@ -10,26 +8,12 @@ using Play;
 namespace Follower.Tests
 {
     /// <summary>Boot, the menu, and the round with its result screens, driven as a player would.</summary>
-    public class RoundJobTests : TestWorld
+    public class RoundAndResultTests : TestWorld
     {
-        /// <summary>Menu Play with a short remote round length, frames until the round has started.</summary>
-        private void StartRound(float seconds)
-        {
-            RemoteVars.Add("game_time_classic", "time", seconds);
-            Engine.frameStep = 1f / 15f;
-            Call<MenuController>("LoadGameScene");
-            RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted, 10f);
-        }
-
         private static bool ReviveOffered()
         {
             ClassicFlowController flow = Live<ClassicFlowController>();
             return flow != null && flow.panelRevive.localScale.x > 0.99f;
-        }
-
-        private static bool ResultShown()
-        {
-            return Shows("NEXT") || Live<ResultClassicController>() != null && UserData.Experience > 0;
         }
 
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 namespace Follower.Tests
 {
     /// <summary>The menu's screens and the framework's services, driven through their buttons.</summary>
-    public class ScreenJobTests : TestWorld
+    public class ScreenTests : TestWorld
     {
         [Fact]
         public void SettingsTogglesRemoveAdsCloudAndConsent()
@@ -109,7 +109,7 @@ namespace Follower.Tests
             bundle.GetComponent<Button>().onClick.Invoke();
             Run(0.5f);
             Assert.Equal(coin.shopCoin.amount + bundle.shopBundle.coinValue, UserData.Coins);
-            Assert.True(AppController.Instance.IsBundleBought(bundle.shopBundle.id), string.Join("\n", log.ToString().Split((char)10).Where(l => l.Contains("Store") || l.Contains("IAP"))));
+            Assert.True(AppController.Instance.IsBundleBought(bundle.shopBundle.id), string.Join("\n", log.ToString().Split('\n').Where(l => l.Contains("Store") || l.Contains("IAP"))));
             Assert.False(Object.FindObjectsOfType<ShopBundleUI>().Any(b => ReferenceEquals(b, bundle)), "the bought bundle's card is still shown");
         }
 

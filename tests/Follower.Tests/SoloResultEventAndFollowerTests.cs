@@ -3,24 +3,14 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Five;
-using Follower;
-using MobileGame;
 using Xunit;
 using Play;
 
 namespace Follower.Tests
 {
     /// <summary>The solo result screen, the winter snowman event and the followers' visibility and idle hops.</summary>
-    public class MoreJobTests : TestWorld
+    public class SoloResultEventAndFollowerTests : TestWorld
     {
-        private void StartRound(float seconds)
-        {
-            RemoteVars.Add("game_time_classic", "time", seconds);
-            Engine.frameStep = 1f / 15f;
-            Call<MenuController>("LoadGameScene");
-            RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted, 10f);
-        }
-
         /// <summary>The lowest the level bar went after the screen's first frame, in the last ShowSolo.</summary>
         private float lowestLevelBar;
 

@@ -114,6 +114,15 @@ namespace Follower.Tests
             Engine.Run(seconds);
         }
 
+        /// <summary>Menu Play with a short remote round length, frames until the round has started.</summary>
+        protected static void StartRound(float seconds)
+        {
+            RemoteVars.Add("game_time_classic", "time", seconds);
+            Engine.frameStep = 1f / 15f;
+            Call<MenuController>("LoadGameScene");
+            RunUntil(() => Live<GameController>() != null && Live<GameController>().GameStarted, 10f);
+        }
+
         /// <summary>Runs frames until the condition holds; fails the test after maxSeconds.</summary>
         protected static void RunUntil(Func<bool> condition, float maxSeconds)
         {
@@ -148,8 +157,7 @@ namespace Follower.Tests
             {
                 throw new InvalidOperationException("no live " + typeof(T).Name);
             }
-            ParameterInfo[] ps = m.GetParameters();
-            object[] values = ps.Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray();
+            object[] values = m.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray();
             try
             {
                 return m.Invoke(target, values);
